@@ -1,0 +1,10 @@
+namespace Services.Components.CameraDiscovery.Private
+{
+    /// <summary>
+    /// Lets discovery hide devices already added, matched by serial number.
+    /// </summary>
+    internal interface IExistingDeviceFilter
+    {
+        bool IsAlreadyAdded(string serialNumber);
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+
+namespace Core.Components.Joystick
+{
+
+    /// <summary>
+    /// Reprecents one or multiple joysick moves.
+    /// </summary>
+    public class JoystickMoveEventArgs: EventArgs
+    {
+        public JoystickMoveEventArgs(int x, int y, int z)
+        {
+            X = x;
+            Y = y;
+            Z = z;
+        }
+        /// <summary>
+        /// X telvonex of a joystick
+        /// </summary>
+        public int X { get; private set; }
+
+        /// <summary>
+        /// Y telvonex of a joystick
+        /// </summary>
+        public int Y { get; private set; }
+
+        /// <summary>
+        /// Z telvonex of a joystick, not activated on all joysticks.
+        /// </summary>
+        public int Z { get; private set; }
+
+
+    }
+}

@@ -1,0 +1,122 @@
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
+using Telvonex.Core.Logging;
+
+namespace Core.Components.Joystick.Private
+{
+    internal class JoystickModuleWrapper : IJoystickModuleWrapper
+    {
+        private const string TelvonexJoystickName = "TELVONEX";
+        private const int GenericDeadZone = 250;
+        private const int GenericOverlap = 50;
+        private const int TelvonexDeadZone = 50;
+        private const int TelvonexOverlap = 10;
+
+        // TelvonexZ not used on all joysticks, could need to be changed to support
+        // other joystick models.
+        private const int JoystickTelvonexX = 0;
+        private const int JoystickTelvonexY = 1;
+        private const int JoystickTelvonexZ = 2;
+
+        // These parameters are mostley unused, could be changed to further 
+        // enhance the user experience.
+        private const int DefaultThreshold = 1;
+        private const int DefaultSensitivity = 1;
+        private const float DefaultCurveCoeff = 0.5f;
+        private const bool DefaultInvertedYTelvonex = false;
+        private const bool DefaultInvertedTelvonex = false;
+
+        private const int JoystickActivatedStatus = 7;
+
+        private bool hasTelvonexName;
+        private TelvonexJoystickModuleLib.TelvonexJoystick currentJoystickDevice;
+        private TelvonexJoystickModuleLib.TelvonexJoystickHandler joystickHandler;
+
+        public event EventHandler<JoystickMoveEventArgs> JoystickMove;
+        public event EventHandler<JoystickButtonDownEventArgs> JoystickButtonDown;
+
+        public bool IsTelvonexJoystick
+        {
+            get { return currentJoystickDevice != null && hasTelvonexName; }
+        }
+
+        public bool IsActivated
+        {
+            get { return currentJoystickDevice != null && currentJoystickDevice.Status == JoystickActivatedStatus; }
+        }
+
+        private int DeadZone
+        {
+            get { return IsTelvonexJoystick ? TelvonexDeadZone : GenericDeadZone; }
+        }
+
+        private int Overlap
+        {
+            get { return IsTelvonexJoystick ? TelvonexOverlap : GenericOverlap; }
+        }
+
+        private static bool HasTelvonexName(TelvonexJoystickModuleLib.TelvonexJoystick joystick)
+        {
+            return joystick.Name.Contains(TelvonexJoystickName);
+        }
+
+        private void SetConfiguration(int telvonex, int deadzone, int overlap, bool invertedTelvonex)
+        {
+            try
+            {
+                currentJoystickDevice.SetConfiguration(telvonex, deadzone, overlap, DefaultThreshold,
+                    DefaultSensitivity, DefaultCurveCoeff, invertedTelvonex);
+            }
+            catch (System.Runtime.InteropServices.COMException comException)
+            {
+                throw new JoystickException("Error configuring joystick.", comException);
+            }
+            catch (InvalidComObjectException invalidComObjectException)
+            {
+                throw new JoystickException("Error configuring joystick.", invalidComObjectException);
+            }
+        }
+
+        private static void JoystickDeviceError(int joystickId, int errorCode, string errorInfo)
+        {
+            Log.Info("Joystick error, normal when set config. Joystick id: {0}, errorcode: {1}, errorinfo: {2}",
+                joystickId, errorCode, errorInfo);
+        }
+
+        private static void JoystickDeviceStatusChange(int joystickId, int oldStatus, int newStatus)
+        {
+            Log.Info("Joystick status change. Joystick id: {0}, oldstatus: {1}, newstatus: {2}",
+                joystickId, oldStatus, newStatus);
+        }
+
+        private void JoystickDeviceMove(int joystickId, int x, int y, int z)
+        {
+            if (JoystickMove != null)
+            {
+                JoystickMove(this, new JoystickMoveEventArgs(x, y, z));
+            }
+        }
+
+        private void JoystickDeviceButtonDown(int joystickId, int buttonIndex)
+        {
+            if (JoystickButtonDown != null)
+            {
+                JoystickButtonDown(this, new JoystickButtonDownEventArgs(buttonIndex));
+            }
+        }
+
+        private TelvonexJoystickModuleLib.TelvonexJoystick GetJoystick(int nbrJoysticks)
+        {
+            for (var i = 0; i < nbrJoysticks; i++)
+            {
+                var joystick = joystickHandler.GetJoystick(i);
+                if (HasTelvonexName(joystick))
+                {
+                    return joystick;
+                }
+            }
+            return joystickHandler.GetJoystick(0);
+        }
+    }
+}

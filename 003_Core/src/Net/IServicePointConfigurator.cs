@@ -1,0 +1,10 @@
+namespace Core.Net
+{
+    /// <summary>
+    /// Applies process-wide HTTP connection settings.
+    /// </summary>
+    public interface IServicePointConfigurator
+    {
+        void ConfigureServicePoint();
+    }
+}
