@@ -54,8 +54,9 @@ namespace Core.Net
                         Log.Debug("POST {0}, content: {1}", uri, contentData);
                         return await httpClient.UploadStringAsync(uri, credentials, contentData, cts.Token).ConfigureAwait(false);
                     }
-                    catch (OperationCanceledException)
+                    catch (Exception e) when (e is OperationCanceledException || cts.IsCancellationRequested)
                     {
+                        // Mono's WebClient ends a canceled request with a WebException instead.
                         // Caller cancellation is also caught here, so a cancelled request is
                         // reported as a timeout WebException, not as OperationCanceledException.
                         throw new WebException("Timeout when connecting to: " + uri);
@@ -81,8 +82,9 @@ namespace Core.Net
                         Log.Debug("POST {0}, content: {1}, type: {2}", uri, contentData, contentType);
                         return await httpClient.UploadStringAsync(uri, credentials, contentData, contentType, cts.Token).ConfigureAwait(false);
                     }
-                    catch (OperationCanceledException)
+                    catch (Exception e) when (e is OperationCanceledException || cts.IsCancellationRequested)
                     {
+                        // Mono's WebClient ends a canceled request with a WebException instead.
                         throw new WebException("Timeout when connecting to: " + uri);
                     }
                 }
@@ -114,8 +116,9 @@ namespace Core.Net
                         Log.Debug("GET {0}", uri);
                         return await httpClient.DownloadStringAsync(uri, credentials, cts.Token).ConfigureAwait(false);
                     }
-                    catch (OperationCanceledException)
+                    catch (Exception e) when (e is OperationCanceledException || cts.IsCancellationRequested)
                     {
+                        // Mono's WebClient ends a canceled request with a WebException instead.
                         throw new WebException("Timeout when connecting to: " + uri);
                     }
                 }

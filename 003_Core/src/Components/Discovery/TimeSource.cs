@@ -6,7 +6,7 @@ namespace Core.Components.Discovery
     /// Wall-clock implementation of ITimeSource, separate so callers such as the cache can take a
     /// fixed clock.
     /// </summary>
-    class TimeSource : ITimeSource
+    class TimeSource : System.TimeSource
     {
         public DateTime GetLocalTime()
         {

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Telvonex.Core.Contracts;
+using Core.Components.IO;
 
 namespace Core.Components.IO.Private
 {
