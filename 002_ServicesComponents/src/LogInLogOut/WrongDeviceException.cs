@@ -1,5 +1,5 @@
 using System;
-using Axis.Core;
+using Telvonex.Core;
 
 namespace Services.Components.LogInLogOut
 {

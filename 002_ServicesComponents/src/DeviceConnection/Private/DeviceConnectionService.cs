@@ -77,14 +77,14 @@ namespace Services.Components.DeviceConnection.Private
         /// </summary>
         private IEnumerable<AsyncDeviceConnection> GetLocalConnections()
         {
-            // Local connections are already known, so each gets a completed task and may be
-            // cached.
+            // Local connections are already known, so each gets a completed task and is marked
+            // local.
             return this.cameraListSettingService.Cameras
                 .Distinct((cam1, cam2) => cam1.SerialNumber == cam2.SerialNumber)
                 .Select(cam => new AsyncDeviceConnection(
                     cam.SerialNumber,
                     Task.FromResult(new DeviceConnectionInfo(cam.SerialNumber, cam.Address, cam.Port)),
-                    canCache: true));
+                    isLocalConnection: true));
         }
     }
 }

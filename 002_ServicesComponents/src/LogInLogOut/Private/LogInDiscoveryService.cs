@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Axis.Core.Logging;
+using Telvonex.Core.Logging;
 
 using Services.Components.CameraDiscovery;
 

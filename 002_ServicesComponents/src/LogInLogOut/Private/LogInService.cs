@@ -102,7 +102,7 @@ namespace Services.Components.LogInLogOut.Private
                         return LogInResult.SiteRemoved;
                     }
 
-                    if (result.LogInResult == LogInResult.Success)
+                    if (result.LogInResult == LogInResult.Ok)
                     {
                         Log.Info("LogIn - Successful");
                         this.UpdateServicesAfterLogIn(result, password, savePassword);

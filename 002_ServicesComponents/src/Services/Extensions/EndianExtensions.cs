@@ -28,7 +28,7 @@ namespace Services.Extensions
         {
             if (BitConverter.IsLittleEndian)
             {
-                return BitConverter.ToInt32(value.Reverse().ToArray(), 0);
+                return BitConverter.ToInt32(Enumerable.Reverse(value).ToArray(), 0);
             }
             return BitConverter.ToInt32(value, 0);
         }

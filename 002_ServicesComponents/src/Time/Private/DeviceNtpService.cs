@@ -5,6 +5,7 @@ using Telvonex.Core.Extensions;
 using Telvonex.Core.Logging;
 using Telvonex.Vapix;
 using Telvonex.Vapix.Param;
+using Parameters = Telvonex.Vapix.Parameters;
 using System.Collections.Specialized;
 using Telvonex.Core;
 using System.Collections.Generic;
