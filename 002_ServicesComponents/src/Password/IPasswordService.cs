@@ -1,8 +1,12 @@
 namespace Services.Components.Password
 {
+    using Telvonex.Core.DependencyInjection;
+
     /// <summary>
-    ///     The password of the logged-in site, kept for the session or saved protected.
+    ///     The password of the logged-in site, kept for the session or saved protected; one shared
+    ///     instance, so the session copy is the same for every caller.
     /// </summary>
+    [SingleInstance]
     public interface IPasswordService
     {
         /// <summary>Gets the password, or null when a saved one cannot be read.</summary>
