@@ -6,7 +6,6 @@ using System.Reflection;
 using Telvonex.Core.Contracts;
 using Telvonex.Core.DependencyInjection;
 using Telvonex.Core.Logging;
-using Telvonex.DependencyInjection;
 using Telvonex.Themes.Private;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
@@ -70,7 +69,7 @@ namespace Telvonex.Themes.ThemeImage
             {
                 Uri uri = BuildUri(imageFileName);
 
-                ImageSource imageSource = ConvertToImageSource(uri);
+                ImageSource imageSource = uri == null ? null : ConvertToImageSource(uri);
                 if (imageSource != null)
                 {
                     // Add throws if two extension types declare the same file name, since both map
@@ -93,9 +92,8 @@ namespace Telvonex.Themes.ThemeImage
         {
             Parameter.RequiresNotNull(uri);
 
-            // A URI that is not in the cache makes the indexer throw KeyNotFoundException rather
-            // than return null.
-            return this.imageCache[uri];
+            // A URI that is not in the cache gives null, so callers can fall back to the warning image.
+            return this.imageCache.TryGetValue(uri, out var image) ? image : null;
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
-using Telvonex.DependencyInjection;
+using Telvonex.Core.DependencyInjection;
 using Telvonex.Themes.Private;
 
 namespace Telvonex.Themes.ThemeImage
@@ -106,7 +106,6 @@ namespace Telvonex.Themes.ThemeImage
         /// <summary>
         /// Gets or sets the theme.
         /// </summary>
-        [ConstructorArgument("theme")]
         public string Theme { get; set; }
 
         /// <summary>
@@ -213,7 +212,7 @@ namespace Telvonex.Themes.ThemeImage
                 string uri = string.Format(CultureInfo.InvariantCulture, ImageUriFormat, this.Assembly, this.Theme, this.Image);
                 var imageUri = new Uri(uri);
 
-                result = this.imageCache.GetCachedImage(imageUri);
+                result = (this.imageCache ?? ServiceResolver.Resolve<IThemeImageCache>()).GetCachedImage(imageUri);
             }
             catch (UriFormatException)
             {
