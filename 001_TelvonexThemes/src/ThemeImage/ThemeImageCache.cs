@@ -92,7 +92,8 @@ namespace Telvonex.Themes.ThemeImage
         {
             Parameter.RequiresNotNull(uri);
 
-            // A URI that is not in the cache gives null, so callers can fall back to the warning image.
+            // A URI that is not in the cache gives null, so callers can fall back to the warning
+            // image.
             return this.imageCache.TryGetValue(uri, out var image) ? image : null;
         }
 
