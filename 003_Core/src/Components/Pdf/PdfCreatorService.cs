@@ -1,7 +1,7 @@
 using Telvonex.Core.Logging;
 using Telvonex.Core.Threading;
-using MigraDoc.Rendering;
-using PdfSharp;
+using MigraDocCore.Rendering;
+using PdfSharpCore;
 using System.Threading.Tasks;
 
 namespace Core.Components.Pdf
@@ -29,9 +29,9 @@ namespace Core.Components.Pdf
             {
                 try
                 {
-                    // Unicode output with default font embedding, so non-Latin text in site names
-                    // and values can render.
-                    var pdfDocumentRenderer = new PdfDocumentRenderer(unicode: true, fontEmbedding: PdfSharp.Pdf.PdfFontEmbedding.Default)
+                    // Unicode output (PdfSharpCore always embeds the fonts), so non-Latin text in
+                    // site names and values can render.
+                    var pdfDocumentRenderer = new PdfDocumentRenderer(unicode: true)
                     {
                         Document = document.ConvertToDocument()
                     };

@@ -1,12 +1,14 @@
 using System.Drawing;
 using System.Globalization;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using Color = MigraDoc.DocumentObjectModel.Color;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using Color = MigraDocCore.DocumentObjectModel.Color;
 using Font = System.Drawing.Font;
 
 namespace Core.Components.Pdf
 {
+    using MigraDoc = MigraDocCore;
+
     /// <summary>
     /// Wraps one MigraDoc document with a single section; title and tables are appended to the last
     /// section in call order.

@@ -126,14 +126,14 @@ namespace Core.Components.Joystick.Private
         private void JoystickDeviceMove(object sender, JoystickMoveEventArgs joystickMoveEventArgs)
         {
             var xTelvonexIsWithInThreshold = MovementIsWithinThreshold(joystickMoveEventArgs.X, currentJoystickMove.X);
-            var yTelvonexIsWithInThreshold = MovementIsWithinThreshold(joystickMoveEventArgs.Y, currentJoystickMove.Y);
+            var yTelvonexIsWithInThreshold = MovementIsWithinThreshold(InvertTelvonex(joystickMoveEventArgs.Y), currentJoystickMove.Y);
             var zTelvonexIsWithInThreshold = MovementIsWithinThreshold(joystickMoveEventArgs.Z, currentJoystickMove.Z);
 
             if(xTelvonexIsWithInThreshold && yTelvonexIsWithInThreshold && zTelvonexIsWithInThreshold)
                 return;
 
-            // Y is negated before it is stored and reported, so an unchanged raw Y of 20 is
-            // compared as 20 against -20 and counts as a move.
+            // Y is negated before it is stored and reported, so the next raw Y is negated too
+            // before it is compared.
             currentJoystickMove = new JoystickMoveEventArgs(joystickMoveEventArgs.X, InvertTelvonex(joystickMoveEventArgs.Y), joystickMoveEventArgs.Z);
             JoystickMove?.Invoke(sender, currentJoystickMove);
         }

@@ -56,6 +56,42 @@ namespace Core.Components.Joystick.Private
             get { return IsTelvonexJoystick ? TelvonexOverlap : GenericOverlap; }
         }
 
+        public void ActivateJoystick()
+        {
+            joystickHandler = new TelvonexJoystickModuleLib.TelvonexJoystickHandler();
+            joystickHandler.DeviceMove += JoystickDeviceMove;
+            joystickHandler.DeviceButtonDown += JoystickDeviceButtonDown;
+            joystickHandler.DeviceError += JoystickDeviceError;
+            joystickHandler.DeviceStatusChange += JoystickDeviceStatusChange;
+
+            var nbrJoysticks = joystickHandler.NbrJoysticks;
+            if (nbrJoysticks == 0)
+            {
+                Log.Info("No joystick found.");
+                return;
+            }
+
+            currentJoystickDevice = GetJoystick(nbrJoysticks);
+            hasTelvonexName = HasTelvonexName(currentJoystickDevice);
+            SetConfiguration(JoystickTelvonexX, DeadZone, Overlap, DefaultInvertedTelvonex);
+            SetConfiguration(JoystickTelvonexY, DeadZone, Overlap, DefaultInvertedYTelvonex);
+            SetConfiguration(JoystickTelvonexZ, DeadZone, Overlap, DefaultInvertedTelvonex);
+        }
+
+        public void DeactivateJoystick()
+        {
+            if (joystickHandler != null)
+            {
+                joystickHandler.DeviceMove -= JoystickDeviceMove;
+                joystickHandler.DeviceButtonDown -= JoystickDeviceButtonDown;
+                joystickHandler.DeviceError -= JoystickDeviceError;
+                joystickHandler.DeviceStatusChange -= JoystickDeviceStatusChange;
+            }
+
+            joystickHandler = null;
+            currentJoystickDevice = null;
+        }
+
         private static bool HasTelvonexName(TelvonexJoystickModuleLib.TelvonexJoystick joystick)
         {
             return joystick.Name.Contains(TelvonexJoystickName);
