@@ -148,7 +148,7 @@ namespace Core.Components.NetworkAttachedStorage
         private static string ResetParamValue(string postData, string paramName)
         {
             int paramPosition = postData.IndexOf(@"""" + paramName + @""":""", StringComparison.OrdinalIgnoreCase);
-            if (paramPosition >= 0)
+            while (paramPosition >= 0)
             {
                 // Find position of closing double quote
                 paramPosition = paramPosition + paramName.Length + 4;
@@ -157,6 +157,9 @@ namespace Core.Components.NetworkAttachedStorage
                 {
                     postData = postData.Substring(0, paramPosition) + postData.Substring(closingQuotePosition);
                 }
+
+                // Every occurrence is emptied: a request for several users holds several passwords.
+                paramPosition = postData.IndexOf(@"""" + paramName + @""":""", paramPosition, StringComparison.OrdinalIgnoreCase);
             }
             return postData;
         }

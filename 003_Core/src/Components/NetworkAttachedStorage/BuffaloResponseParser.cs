@@ -86,15 +86,13 @@ namespace Core.Components.NetworkAttachedStorage
             foreach (var e in usersElements)
             {
                 var username = GetKeyValueAsString(e, UserName, true);
-                // Quota sizes arrive in megabytes; a missing or non-numeric quota yields -1,
-                // meaning unknown. For example 5120 MB becomes 5 GB, and 1500 MB truncates to 1
-                // GB.
+                // Quota sizes arrive in megabytes and are given on in megabytes, as QNAP gives
+                // them; a missing or non-numeric quota yields -1, meaning unknown.
                 var reservedSizeMb = GetKeyValueAsInt(e, QuotaSize, -1, false);
-                var reservedSizeGb = reservedSizeMb < 0 ? -1 : (int)(reservedSizeMb / 1024);
                 var usedSize = GetUserQoutaUsedSizeMb(e);
 
 
-                users.Add(new NasUser(username, null, reservedSizeGb, usedSize));
+                users.Add(new NasUser(username, null, (int)reservedSizeMb, usedSize));
             }
 
             return users;
@@ -131,12 +129,11 @@ namespace Core.Components.NetworkAttachedStorage
                 var freeSize = GetKeyValueAsInt(e, VolumeFreeSize, -1);
                 var totalSize = GetKeyValueAsInt(e, VolumeTotalSize, -1);
 
-                // Integer division truncates, so 2047 becomes 1; negative means the size was
-                // missing or unparsable.
-                var freeSizeGb = freeSize >= 0 ? (int)(freeSize / 1024) : -1;
-                var totalSizeGb = totalSize >= 0 ? (int)(totalSize / 1024) : -1;
+                // Sizes are in megabytes; negative means the size was missing or unparsable.
+                var freeSizeMb = freeSize >= 0 ? (int)freeSize : -1;
+                var totalSizeMb = totalSize >= 0 ? (int)totalSize : -1;
 
-                volumes.Add(new VolumeInfo(volumeId, freeSizeGb, totalSizeGb));
+                volumes.Add(new VolumeInfo(volumeId, freeSizeMb, totalSizeMb));
             }
 
             return volumes;
@@ -171,8 +168,7 @@ namespace Core.Components.NetworkAttachedStorage
         }
 
         /// <summary>
-        /// Sums the usage entries in megabytes and returns whole gigabytes, or -1 when there are
-        /// none.
+        /// Sums the usage entries in megabytes and returns megabytes, or -1 when there are none.
         /// </summary>
         private static int GetUserQoutaUsedSizeMb(XElement result)
         {
@@ -188,8 +184,7 @@ namespace Core.Components.NetworkAttachedStorage
             {
                 var quotaSize = GetKeyValueAsInt(quotaUsedSize, QuotaUsedSize, -1, false);
                 // A negative value, meaning an unparsable entry, is replaced by the next entry
-                // rather than added. For example usages -1, 2048 and 1024 give 3072 MB, which is 3
-                // GB.
+                // rather than added. For example usages -1, 2048 and 1024 give 3072 MB.
                 if (totalUsage > 0)
                 {
                     totalUsage += quotaSize;
@@ -199,7 +194,7 @@ namespace Core.Components.NetworkAttachedStorage
                     totalUsage = quotaSize;
                 }
 
-                userSize = totalUsage < 0 ? -1 : (int)(totalUsage / 1024);
+                userSize = totalUsage < 0 ? -1 : (int)totalUsage;
             }
             
             return userSize;
