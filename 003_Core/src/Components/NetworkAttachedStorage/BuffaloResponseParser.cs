@@ -92,7 +92,7 @@ namespace Core.Components.NetworkAttachedStorage
                 var usedSize = GetUserQoutaUsedSizeMb(e);
 
 
-                users.Add(new NasUser(username, null, (int)reservedSizeMb, usedSize));
+                users.Add(new NasUser(username, null, reservedSizeMb < 0 ? -1 : (int)reservedSizeMb, usedSize));
             }
 
             return users;
