@@ -1,5 +1,6 @@
 #!/usr/bin/env bash
-# Builds the solution and runs every test under Mono; the last line printed is "N passed, N failed".
+# Builds the solution and runs every test under Mono (installing Mono, libgdiplus and the DejaVu fonts
+# when mono is missing); the last line printed is "N passed, N failed".
 #   ./build.sh            build and test
 #   ./build.sh example    build and run the example (arguments after "example" are handed on)
 set -eo pipefail
@@ -8,7 +9,7 @@ cd "$(dirname "$0")"
 if ! command -v mono >/dev/null 2>&1; then
     echo "Installing Mono (mono-complete, libgdiplus)..."
     apt-get update -qq
-    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete libgdiplus >/dev/null
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete libgdiplus fonts-dejavu-core >/dev/null
 fi
 export MONO_IOMAP=all
 
