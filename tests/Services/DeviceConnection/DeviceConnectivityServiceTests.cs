@@ -5,7 +5,9 @@ namespace Tests.Services.DeviceConnection
 
     using Autofac;
 
+    using global::Services.Components.Cameras;
     using global::Services.Components.DeviceConnection;
+    using global::Services.Components.Sites;
 
     using Telvonex.Vapix;
 
@@ -13,6 +15,25 @@ namespace Tests.Services.DeviceConnection
 
     public class DeviceConnectivityServiceTests
     {
+        [Fact]
+        public void TheSavedCamerasGiveOneLocalConnectionPerSerial()
+        {
+            using (var container = Container.BuildWithoutSettings())
+            {
+                var siteService = container.Resolve<ISiteService>();
+                siteService.CurrentSite = siteService.AddNewSite("Harbour");
+                container.Resolve<ICameraListSettingService>().AddRange(new[]
+                {
+                    new StoredCamera(CameraId.NewId(), "View 1", "127.0.0.1", 8181, "ACCC81", 0),
+                    new StoredCamera(CameraId.NewId(), "View 2", "127.0.0.1", 8181, "ACCC81", 1)
+                });
+
+                var connection = Assert.Single(container.Resolve<IDeviceConnectionService>().GetConnections(CancellationToken.None));
+                Assert.True(connection.IsLocalConnection);
+                Assert.Equal(8181, connection.DeviceConnectionInfoTask.Result.Port);
+            }
+        }
+
         [Fact]
         public void OnlyTheExpectedCameraCountsAsReachable()
         {
