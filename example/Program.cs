@@ -1,23 +1,39 @@
 namespace Example
 {
     using System;
+    using System.Diagnostics;
     using System.IO;
+    using System.Linq;
+    using System.Threading;
 
     using Autofac;
 
     using Core.Components.IO;
     using Core.Components.Settings;
 
+    using Services.Components.Cameras;
+    using Services.Components.LogInLogOut;
+
     using Telvonex.Core.DependencyInjection;
+    using Telvonex.Vapix;
 
     /// <summary>
     ///     The example: builds the client's container, makes the given name the current site,
-    ///     reads it back through a new container, and reads the example's embedded resource.
+    ///     reads it back through a new container, and reads the example's embedded resource; then
+    ///     saves a simulated camera in that site, logs in with its password and prints the cameras.
     /// </summary>
     internal static class Program
     {
+        private const string LogInArgument = "--log-in";
+
         private static void Main(string[] args)
         {
+            if (args.Contains(LogInArgument))
+            {
+                LogIn();
+                return;
+            }
+
             var siteName = args.Length > 0 ? args[0] : "Example site";
 
             using (var container = CompositionRoot.Build())
@@ -35,6 +51,53 @@ namespace Example
                 using (var reader = new StreamReader(container.Resolve<IAssemblyResourceLoader>().GetResourceStreamFromName("ExampleResource.txt")))
                 {
                     Console.WriteLine("Embedded resource: {0}", reader.ReadLine());
+                }
+            }
+
+            RunLogInWithoutNetwork();
+        }
+
+        /// <summary>
+        ///     A log-in also searches the LAN for cameras, so it runs again in a network namespace of
+        ///     its own (unshare, with only loopback up), where the search reaches nothing outside this
+        ///     program.
+        /// </summary>
+        private static void RunLogInWithoutNetwork()
+        {
+            var arguments = string.Format("--net sh -c 'ip link set lo up && exec \"{0}\" \"{1}\" {2}'", Process.GetCurrentProcess().MainModule.FileName, typeof(Program).Assembly.Location, LogInArgument);
+            var start = new ProcessStartInfo("unshare", arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            try
+            {
+                using (var process = Process.Start(start))
+                {
+                    Console.Write(process.StandardOutput.ReadToEnd());
+                    process.WaitForExit();
+                    if (process.ExitCode != 0)
+                    {
+                        Console.WriteLine("Log-in skipped: {0}", process.StandardError.ReadToEnd().Trim());
+                    }
+                }
+            }
+            catch (System.ComponentModel.Win32Exception e)
+            {
+                Console.WriteLine("Log-in skipped: unshare: {0}", e.Message);
+            }
+        }
+
+        private static void LogIn()
+        {
+            var camera = SimulatedCameras.Add("127.0.0.1", 8080, "ACCC8E000001", "TQ-1", "camera-pw");
+            Console.WriteLine("Simulated camera {0} ({1}) at {2}:{3}", camera.SerialNumber, camera.Model, camera.Address, camera.Port);
+
+            using (var container = CompositionRoot.Build())
+            {
+                container.Resolve<ICameraListSettingService>().AddRange(new[] { new StoredCamera(CameraId.NewId(), "Entrance", camera.Address, camera.Port, camera.SerialNumber, 0) });
+                var result = container.Resolve<ILogInService>().LogInAsync("camera-pw", false, CancellationToken.None).Result;
+                Console.WriteLine("Log-in with the camera's password: {0}", result);
+
+                foreach (var loggedIn in container.Resolve<ICameraService>().Cameras)
+                {
+                    Console.WriteLine("Camera: {0} at {1}:{2} ({3}), user {4}", loggedIn.Name, loggedIn.Address, loggedIn.Port, loggedIn.SerialNumber, loggedIn.Credentials.UserName);
                 }
             }
         }
