@@ -13,7 +13,7 @@ namespace Telvonex.Vapix
     ///     One simulated camera: its parameter tree and its users. Later clients keep their own
     ///     state (action rules, disks, recordings...) here too.
     /// </summary>
-    public class SimulatedCamera
+    public partial class SimulatedCamera
     {
         /// <summary>The factory administrator every camera has.</summary>
         public const string AdminUserName = "root";
