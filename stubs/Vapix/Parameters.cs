@@ -41,6 +41,14 @@ namespace Telvonex.Vapix.Parameters
     }
 
     /// <summary>
+    ///     The maker's names of the product.
+    /// </summary>
+    public static class Brand
+    {
+        public const string ProdShortName = "Brand.ProdShortName";
+    }
+
+    /// <summary>
     ///     Time and NTP.
     /// </summary>
     public static class Time

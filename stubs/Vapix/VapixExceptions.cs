@@ -53,4 +53,16 @@ namespace Telvonex.Vapix
         {
         }
     }
+
+    /// <summary>
+    ///     The camera did not answer in time.
+    /// </summary>
+    [Serializable]
+    public class HttpTimeoutException : VapixException
+    {
+        public HttpTimeoutException(string message = null, Exception innerException = null)
+            : base(message, innerException)
+        {
+        }
+    }
 }

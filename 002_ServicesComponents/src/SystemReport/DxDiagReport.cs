@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
@@ -40,6 +41,7 @@ namespace Services.Components.SystemReport
             catch (DxDiagReportException ex) { errorMessage = ex.Message; }
             catch (IOException ex) { errorMessage = ex.Message; }
             catch (UnauthorizedAccessException ex) { errorMessage = ex.Message; }
+            catch (Win32Exception ex) { errorMessage = ex.Message; }
 
             Log.Error("Creating DxDiag report failed: {0}", errorMessage);
             // The error file sits beside the report with its extension replaced, e.g.
