@@ -70,6 +70,7 @@ namespace Telvonex.Vapix.Parameters
         public const string CaptureModeSet = "System.CaptureModeSet";
         public const string RootPwdSet = "System.RootPwdSet";
         public const string CameraOrientationSet = "System.CameraOrientationSet";
+        public const string AlternateBoaPort = "System.AlternateBoaPort";
     }
 
     /// <summary>

@@ -54,3 +54,20 @@ namespace Telvonex.Vapix
         }
     }
 }
+
+namespace Telvonex.Vapix
+{
+    using System;
+
+    /// <summary>
+    ///     The camera did not answer in time.
+    /// </summary>
+    [Serializable]
+    public class HttpTimeoutException : NoContactException
+    {
+        public HttpTimeoutException(string message = null, Exception innerException = null)
+            : base(message, innerException)
+        {
+        }
+    }
+}

@@ -1,6 +1,7 @@
 namespace Services.Components.CameraDiscovery.InternetCameras
 {
     using System;
+    using System.Collections.Generic;
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;

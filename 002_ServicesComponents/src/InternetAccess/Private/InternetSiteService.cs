@@ -15,6 +15,7 @@ using Services.Components.Sites;
 using Services.Components.LogInLogOut;
 
 using Site = Services.Components.Sites.Site;
+using Camera = Telvonex.Web.Sites.Camera;
 
 namespace Services.Components.InternetAccess.Private
 {

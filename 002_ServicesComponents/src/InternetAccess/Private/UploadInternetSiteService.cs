@@ -7,6 +7,7 @@ using Telvonex.Core;
 using Telvonex.Core.Logging;
 using Telvonex.Web.OAuth;
 using Services.Components.Cameras;
+using Core.Components.Settings;
 using Services.Components.Settings;
 using Services.Components.Sites;
 

@@ -1,6 +1,7 @@
 namespace Core.Components.Settings
 {
     using System;
+    using System.Collections.Generic;
 
     using Telvonex.Core.DependencyInjection;
 
@@ -71,10 +72,19 @@ namespace Core.Components.Settings
     }
 
     /// <summary>
-    ///     The per-site application settings file.
+    ///     The per-site application settings file; besides the current site's group, the settings
+    ///     of any site can be read and written by the site's id.
     /// </summary>
     [SingleInstance]
     public interface IApplicationSiteSettingsRepository : IGroupedSettingsRepository
     {
+        /// <summary>Reads a setting from every group that holds it, by group id; unreadable ones are left out.</summary>
+        IDictionary<Guid, T> ReadSettingOfAllGroups<T>(string settingName);
+
+        /// <summary>Reads a setting of a group, or gives the default when the group or setting is absent or unreadable.</summary>
+        T ReadSetting<T>(Guid groupId, string settingName, T defaultValue);
+
+        /// <summary>Writes a setting into a group, made under the name when absent, and saves the file.</summary>
+        void WriteSetting<T>(Guid groupId, string groupName, string settingName, T settingsValue);
     }
 }
