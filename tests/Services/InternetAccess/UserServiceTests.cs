@@ -1,6 +1,7 @@
 namespace Tests.Services.InternetAccess
 {
     using System.Threading;
+    using System.Threading.Tasks;
 
     using Autofac;
 
@@ -14,18 +15,18 @@ namespace Tests.Services.InternetAccess
     public class UserServiceTests
     {
         [Fact]
-        public void TheSignedInUsersEmailAndNamesAreGivenAndNothingForAnUnknownToken()
+        public async Task TheSignedInUsersEmailAndNamesAreGivenAndNothingForAnUnknownToken()
         {
             using (var container = Container.BuildWithoutSettings())
             {
                 var token = Cloud.SignIn(container);
                 var users = container.Resolve<IUserService>();
 
-                var info = users.GetUserAccountInfoAsync(CancellationToken.None).Result;
+                var info = await users.GetUserAccountInfoAsync(CancellationToken.None);
 
                 Assert.Equal(new[] { "ann@example.com", "Ann", "Lee" }, new[] { info.Email, info.FirstName, info.LastName });
                 container.Resolve<ITokenCredentialsService>().StoreCredentials(new TokenCredentials("unknown", token.Secret, token.Client));
-                Assert.Null(users.GetUserAccountInfoAsync(CancellationToken.None).Result.Email);
+                Assert.Null((await users.GetUserAccountInfoAsync(CancellationToken.None)).Email);
             }
         }
     }
