@@ -58,23 +58,6 @@ namespace Telvonex.Vapix
     ///     The camera did not answer in time.
     /// </summary>
     [Serializable]
-    public class HttpTimeoutException : VapixException
-    {
-        public HttpTimeoutException(string message = null, Exception innerException = null)
-            : base(message, innerException)
-        {
-        }
-    }
-}
-
-namespace Telvonex.Vapix
-{
-    using System;
-
-    /// <summary>
-    ///     The camera did not answer in time.
-    /// </summary>
-    [Serializable]
     public class HttpTimeoutException : NoContactException
     {
         public HttpTimeoutException(string message = null, Exception innerException = null)
