@@ -38,6 +38,64 @@ namespace Telvonex.Vapix.Parameters
                 get { return "Properties.Audio.Format"; }
             }
         }
+
+        public static class Image
+        {
+            public const string Resolution = "Properties.Image.Resolution";
+            public const string NbrOfViews = "Properties.Image.NbrOfViews";
+            public const string Dewarp = "Properties.Image.Dewarp";
+            public const string Rotation = "Properties.Image.Rotation";
+
+            public static Group I(int index)
+            {
+                return new Group("Properties.Image.I" + index.ToString(CultureInfo.InvariantCulture));
+            }
+
+            public class Group
+            {
+                internal Group(string name)
+                {
+                    this.Resolution = name + ".Resolution";
+                }
+
+                public string Resolution { get; private set; }
+            }
+        }
+
+        public static class EmbeddedDevelopment
+        {
+            public const string Version = "Properties.EmbeddedDevelopment.Version";
+        }
+
+        /// <summary>An instance, since a member cannot share its class's name.</summary>
+        public static readonly LightControlGroup LightControl = new LightControlGroup();
+
+        public class LightControlGroup
+        {
+            internal LightControlGroup()
+            {
+            }
+
+            public string LightControl
+            {
+                get { return "Properties.LightControl.LightControl"; }
+            }
+        }
+
+        /// <summary>An instance, since a member cannot share its class's name.</summary>
+        public static readonly TamperingGroup Tampering = new TamperingGroup();
+
+        public class TamperingGroup
+        {
+            internal TamperingGroup()
+            {
+            }
+
+            public string Tampering
+            {
+                get { return "Properties.Tampering.Tampering"; }
+            }
+        }
     }
 
     /// <summary>
@@ -127,6 +185,8 @@ namespace Telvonex.Vapix.Parameters
     /// </summary>
     public static class ImageSource
     {
+        public const string NbrOfSources = "ImageSource.NbrOfSources";
+
         public static Group I(int index)
         {
             return new Group("ImageSource.I" + index.ToString(CultureInfo.InvariantCulture));
@@ -138,11 +198,144 @@ namespace Telvonex.Vapix.Parameters
             {
                 this.CaptureFrequency = name + ".CaptureFrequency";
                 this.CameraTiltOrientation = name + ".CameraTiltOrientation";
+                this.Sensor = new SensorGroup(name + ".Sensor");
             }
+
+            public SensorGroup Sensor { get; private set; }
 
             public string CaptureFrequency { get; private set; }
 
             public string CameraTiltOrientation { get; private set; }
+        }
+    }
+
+    /// <summary>
+    ///     The aspect ratio of an image sensor.
+    /// </summary>
+    public class SensorGroup
+    {
+        internal SensorGroup(string name)
+        {
+            this.AspectRatio = name + ".AspectRatio";
+        }
+
+        public string AspectRatio { get; private set; }
+    }
+
+    /// <summary>
+    ///     Image settings and overlays, one group per view.
+    /// </summary>
+    public static class Image
+    {
+        public const string OwnDateFormat = "Image.OwnDateFormat";
+        public const string OwnDateFormatEnabled = "Image.OwnDateFormatEnabled";
+        public const string TimeFormat = "Image.TimeFormat";
+
+        public static Group I(int index)
+        {
+            return new Group("Image.I" + index.ToString(CultureInfo.InvariantCulture));
+        }
+
+        public class Group
+        {
+            internal Group(string name)
+            {
+                this.Appearance = new AppearanceGroup(name + ".Appearance");
+                this.Text = new TextGroup(name + ".Text");
+            }
+
+            public AppearanceGroup Appearance { get; private set; }
+
+            public TextGroup Text { get; private set; }
+        }
+
+        public class AppearanceGroup
+        {
+            internal AppearanceGroup(string name)
+            {
+                this.Resolution = name + ".Resolution";
+            }
+
+            public string Resolution { get; private set; }
+        }
+
+        public class TextGroup
+        {
+            internal TextGroup(string name)
+            {
+                this.ClockEnabled = name + ".ClockEnabled";
+                this.DateEnabled = name + ".DateEnabled";
+                this.TextEnabled = name + ".TextEnabled";
+                this.String = name + ".String";
+                this.BGColor = name + ".BGColor";
+            }
+
+            public string ClockEnabled { get; private set; }
+
+            public string DateEnabled { get; private set; }
+
+            public string TextEnabled { get; private set; }
+
+            public string String { get; private set; }
+
+            public string BGColor { get; private set; }
+        }
+    }
+
+    /// <summary>
+    ///     The product's brand names.
+    /// </summary>
+    public static class Brand
+    {
+        public const string ProdShortName = "Brand.ProdShortName";
+    }
+
+    /// <summary>
+    ///     Stream profiles.
+    /// </summary>
+    public static class StreamProfile
+    {
+        public const string MaxGroups = "StreamProfile.MaxGroups";
+    }
+
+    /// <summary>
+    ///     The passive infrared sensor.
+    /// </summary>
+    public static class PIRSensor
+    {
+        public const string Sensitivity = "PIRSensor.Sensitivity";
+    }
+
+    /// <summary>
+    ///     Pan, tilt and zoom limits, one group per limit index.
+    /// </summary>
+    public static class PTZ
+    {
+        public static class Limit
+        {
+            public static Group L(int index)
+            {
+                return new Group("PTZ.Limit.L" + index.ToString(CultureInfo.InvariantCulture));
+            }
+
+            public class Group
+            {
+                internal Group(string name)
+                {
+                    this.MinPan = name + ".MinPan";
+                    this.MaxPan = name + ".MaxPan";
+                    this.MinTilt = name + ".MinTilt";
+                    this.MaxTilt = name + ".MaxTilt";
+                }
+
+                public string MinPan { get; private set; }
+
+                public string MaxPan { get; private set; }
+
+                public string MinTilt { get; private set; }
+
+                public string MaxTilt { get; private set; }
+            }
         }
     }
 }

@@ -49,7 +49,7 @@ namespace Telvonex.Vapix
                 var result = new Dictionary<string, string>();
                 foreach (var name in names)
                 {
-                    var found = this.parameters.Where(p => p.Key == name || p.Key.StartsWith(name + ".", StringComparison.Ordinal)).ToList();
+                    var found = this.parameters.Where(p => p.Key == name || p.Key.StartsWith(name + ".", StringComparison.Ordinal) || MatchesWildcard(p.Key, name)).ToList();
                     if (!found.Any())
                     {
                         throw new VapixProtocolException("Error getting parameter " + name);

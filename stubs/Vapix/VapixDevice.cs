@@ -54,6 +54,12 @@ namespace Telvonex.Vapix
             this.IsMultiplePortDevice = isMultiplePortDevice;
         }
 
+        /// <summary>A source addressed through the user interface requests of a multiple-source camera.</summary>
+        public VapixVideoSource(string address, int port, NetworkCredential credentials, int videoSourceIndex, bool useUserInterfaceRequests)
+            : this(address, port, credentials, videoSourceIndex, useUserInterfaceRequests, VapixSecurityMode.Default)
+        {
+        }
+
         public int VideoSourceIndex { get; private set; }
 
         public bool IsMultiplePortDevice { get; private set; }

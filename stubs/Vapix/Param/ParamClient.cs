@@ -17,6 +17,12 @@ namespace Telvonex.Vapix.Param
 
         /// <summary>Changes existing parameters.</summary>
         Task SetParametersAsync(VapixDevice device, NameValueCollection parameters, CancellationToken ct = default(CancellationToken));
+
+        /// <summary>Adds a numbered group (the next free index of the names' letter) made from a template, and gives its name.</summary>
+        Task<string> AddParametersAsync(VapixDevice device, string group, string template, NameValueCollection parameters, CancellationToken ct = default(CancellationToken));
+
+        /// <summary>Removes the named parameters or groups.</summary>
+        Task RemoveParametersAsync(VapixDevice device, IEnumerable<string> names, CancellationToken ct = default(CancellationToken));
     }
 
     /// <summary>
@@ -43,6 +49,16 @@ namespace Telvonex.Vapix.Param
         public Task SetParametersAsync(VapixDevice device, NameValueCollection parameters, CancellationToken ct = default(CancellationToken))
         {
             return Task.Run(() => SimulatedCameras.Connect(device).UpdateParameters(parameters.AllKeys.ToDictionary(k => k, k => parameters[k])), ct);
+        }
+
+        public Task<string> AddParametersAsync(VapixDevice device, string group, string template, NameValueCollection parameters, CancellationToken ct = default(CancellationToken))
+        {
+            return Task.Run(() => SimulatedCameras.Connect(device).AddParameterGroup(group, parameters.AllKeys.ToDictionary(k => k, k => parameters[k])), ct);
+        }
+
+        public Task RemoveParametersAsync(VapixDevice device, IEnumerable<string> names, CancellationToken ct = default(CancellationToken))
+        {
+            return Task.Run(() => SimulatedCameras.Connect(device).RemoveParameters(names), ct);
         }
     }
 }

@@ -1,0 +1,78 @@
+// Stand-in state of a simulated camera (see SimulatedCameras.cs): its installed applications, each
+// running or not, with its configuration.
+namespace Telvonex.Vapix
+{
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Xml.Linq;
+
+    using Telvonex.Vapix.Applications;
+
+    public partial class SimulatedCamera
+    {
+        private readonly Dictionary<string, XDocument> applicationConfigurations = new Dictionary<string, XDocument>();
+        private readonly HashSet<string> runningApplications = new HashSet<string>();
+
+        public IEnumerable<CameraApplication> GetApplications()
+        {
+            lock (this.syncRoot)
+            {
+                return this.applicationConfigurations.Keys.Select(name => new CameraApplication(name, this.runningApplications.Contains(name))).ToList();
+            }
+        }
+
+        public void InstallApplication(string name, XDocument configuration)
+        {
+            lock (this.syncRoot)
+            {
+                this.applicationConfigurations[name] = configuration;
+            }
+        }
+
+        public ApplicationControlResult RunApplication(string name, bool run)
+        {
+            lock (this.syncRoot)
+            {
+                if (!this.applicationConfigurations.ContainsKey(name))
+                {
+                    return ApplicationControlResult.NotFound;
+                }
+
+                if (run)
+                {
+                    return this.runningApplications.Add(name) ? ApplicationControlResult.Success : ApplicationControlResult.AlreadyRunning;
+                }
+
+                return this.runningApplications.Remove(name) ? ApplicationControlResult.Success : ApplicationControlResult.NotRunning;
+            }
+        }
+
+        public XDocument GetApplicationConfiguration(string name)
+        {
+            lock (this.syncRoot)
+            {
+                XDocument configuration;
+                if (!this.applicationConfigurations.TryGetValue(name, out configuration))
+                {
+                    throw new VapixProtocolException("No application " + name);
+                }
+
+                return new XDocument(configuration);
+            }
+        }
+
+        public bool SetApplicationConfiguration(string name, XDocument configuration)
+        {
+            lock (this.syncRoot)
+            {
+                if (!this.applicationConfigurations.ContainsKey(name))
+                {
+                    return false;
+                }
+
+                this.applicationConfigurations[name] = new XDocument(configuration);
+                return true;
+            }
+        }
+    }
+}
