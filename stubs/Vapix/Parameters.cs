@@ -338,4 +338,76 @@ namespace Telvonex.Vapix.Parameters
             }
         }
     }
+
+    /// <summary>
+    ///     The built-in light, one group per light.
+    /// </summary>
+    public static class LightControl
+    {
+        public static Group L(int index)
+        {
+            return new Group("LightControl.L" + index.ToString(CultureInfo.InvariantCulture));
+        }
+
+        public class Group
+        {
+            internal Group(string name)
+            {
+                this.Activated = name + ".Activated";
+                this.Intensity = name + ".Intensity";
+            }
+
+            public string Activated { get; private set; }
+
+            public string Intensity { get; private set; }
+        }
+    }
+
+    /// <summary>
+    ///     Motion detection windows, one group per window.
+    /// </summary>
+    public static class Motion
+    {
+        public static Group M(int index)
+        {
+            return new Group("Motion.M" + index.ToString(CultureInfo.InvariantCulture));
+        }
+
+        public class Group
+        {
+            internal Group(string name)
+            {
+                this.Name = name + ".Name";
+                this.ImageSource = name + ".ImageSource";
+                this.WindowType = name + ".WindowType";
+                this.Left = name + ".Left";
+                this.Right = name + ".Right";
+                this.Top = name + ".Top";
+                this.Bottom = name + ".Bottom";
+                this.Sensitivity = name + ".Sensitivity";
+                this.History = name + ".History";
+                this.ObjectSize = name + ".ObjectSize";
+            }
+
+            public string Name { get; private set; }
+
+            public string ImageSource { get; private set; }
+
+            public string WindowType { get; private set; }
+
+            public string Left { get; private set; }
+
+            public string Right { get; private set; }
+
+            public string Top { get; private set; }
+
+            public string Bottom { get; private set; }
+
+            public string Sensitivity { get; private set; }
+
+            public string History { get; private set; }
+
+            public string ObjectSize { get; private set; }
+        }
+    }
 }

@@ -16,6 +16,7 @@ using Telvonex.Vapix.Ptz;
 using global::Services.Components.Cameras;
 using global::Services.Components.MotionDetection.Vmd2;
 using global::Services.Components.StreamProfiles;
+using Parameters = Telvonex.Vapix.Parameters;
 
 namespace Services.Components.CameraCapabilities
 {
@@ -293,10 +294,10 @@ ViewAreaEnabled
                 GetPirSupport(parameters),
                 GetApplicationSupport(parameters),
                 nativeAspectRatio,
-                isMultipleVideos: isMultipleViews,
+                hasMultipleViews: isMultipleViews,
                 tiltOrientation: tiltOrientation,
-                isLightAvailable: isLightSupported,
-                isDewarped: GetViewAspectRatio(parameters, camera.VideoSourceIndex, nativeAspectRatio));
+                hasLightSupport: isLightSupported,
+                viewAspectRatio: GetViewAspectRatio(parameters, camera.VideoSourceIndex, nativeAspectRatio));
         }
 
         private async Task RetryGetCameraCapabilitiesAsync(Camera camera, CancelableTask cancelableTask)

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
 using Telvonex.MediaStreaming;
+using Telvonex.Vapix;
 using Telvonex.Vapix.Disks;
 using Telvonex.Web.Firmware;
 using Telvonex.Web.Firmware.Exceptions;

@@ -107,7 +107,7 @@ namespace Services.Components.Playback
         private void ScheduleTriggered(object sender, ScheduleTriggeredEventArgs e)
         {
             Camera selectedCamera = playbackService.SelectedCamera;
-            int? selectedCameraId = selectedCamera == null ? null : (int?)selectedCamera.Id;
+            CameraId? selectedCameraId = selectedCamera == null ? null : (CameraId?)selectedCamera.Id;
 
             // Without a selected camera the previous clip is kept.
             if (selectedCameraId == null)

@@ -3,6 +3,7 @@ using System.Linq;
 using Telvonex.Core.Contracts;
 using Telvonex.Vapix;
 using Telvonex.Vapix.ActionRules;
+using Telvonex.Vapix.ActionRules.Actions;
 using Telvonex.Vapix.ActionRules.Actions.V1;
 using Telvonex.Vapix.ActionRules.Actions.V2;
 using Telvonex.Vapix.ActionRules.Events;

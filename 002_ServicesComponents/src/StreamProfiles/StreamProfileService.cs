@@ -77,8 +77,8 @@ namespace Services.Components.StreamProfiles
         /// found, null will be returned.</returns>
         async public Task<StreamProfile> TryGetStreamProfileAsync(VapixCamera camera, string streamProfileName, CancellationToken ct)
         {
-            Contract.Parameter.RequiresNotNull(camera, "camera");
-            Contract.Parameter.RequiresNotNull(streamProfileName, "streamProfileName");
+            Parameter.RequiresNotNull(camera, "camera");
+            Parameter.RequiresNotNull(streamProfileName, "streamProfileName");
 
             var streamProfiles = await GetStreamProfilesAsync(camera, new[] { streamProfileName }, ct);
             // A missing profile gives null instead of an exception, because the bulk lookup drops
@@ -96,11 +96,11 @@ namespace Services.Components.StreamProfiles
         /// <exception cref="VapixException">Thrown when an error has occured while communicating with the camera.</exception>
         async public Task<IEnumerable<StreamProfile>> GetStreamProfilesAsync(VapixDevice camera, IEnumerable<string> streamProfileNames, CancellationToken ct)
         {
-            Contract.Parameter.RequiresNotNull(camera, "camera");
-            Contract.Parameter.RequiresNotNull(streamProfileNames, "streamProfileNames");
+            Parameter.RequiresNotNull(camera, "camera");
+            Parameter.RequiresNotNull(streamProfileNames, "streamProfileNames");
             // At least one name is required. Names with no matching profile are dropped silently,
             // so the result can be shorter than the input.
-            Contract.Parameter.Requires(streamProfileNames.Any(), "streamProfileNames");
+            Parameter.Requires(streamProfileNames.Any(), "streamProfileNames");
 
             try
             {
@@ -126,9 +126,9 @@ namespace Services.Components.StreamProfiles
         /// <exception cref="VapixException">Thrown when an error has occured while communicating with the camera.</exception>
         async public Task<IEnumerable<StreamProfile>> GetStreamProfilesContainingNamesAsync(VapixDevice camera, IEnumerable<string> streamProfileNames, CancellationToken ct)
         {
-            Contract.Parameter.RequiresNotNull(camera, "camera");
-            Contract.Parameter.RequiresNotNull(streamProfileNames, "streamProfileNames");
-            Contract.Parameter.Requires(streamProfileNames.Any(), "streamProfileNames");
+            Parameter.RequiresNotNull(camera, "camera");
+            Parameter.RequiresNotNull(streamProfileNames, "streamProfileNames");
+            Parameter.Requires(streamProfileNames.Any(), "streamProfileNames");
 
             List<StreamProfile> result = new List<StreamProfile>();
             try
@@ -181,8 +181,8 @@ namespace Services.Components.StreamProfiles
         /// </returns>
         async public Task CreateDefaultStreamProfilesAsync(IEnumerable<VapixCamera> camerasSameSerial, CancellationToken ct)
         {
-            Contract.Parameter.RequiresNotNull(camerasSameSerial, "camerasSameSerial");
-            Contract.Parameter.Requires(camerasSameSerial.Any(), "camerasSameSerial");
+            Parameter.RequiresNotNull(camerasSameSerial, "camerasSameSerial");
+            Parameter.Requires(camerasSameSerial.Any(), "camerasSameSerial");
 
             // All cameras sharing one serial number are served by the first camera's connection.
             // One parameter read is shared for the whole device, and every new profile is created
@@ -212,7 +212,7 @@ namespace Services.Components.StreamProfiles
         /// <exception cref="VapixException">Thrown when an error has occured while communicating with the camera.</exception>
         async public Task<IEnumerable<StreamProfile>> GetHighAndLowStreamProfilesAsync(VapixCamera camera, CancellationToken ct)
         {
-            Contract.Parameter.RequiresNotNull(camera, "camera");
+            Parameter.RequiresNotNull(camera, "camera");
 
             Log.Info("Retrieving high and low stream profiles from the camera.");
             // The high name comes before the low name, but missing profiles are left out, so a
@@ -232,7 +232,7 @@ namespace Services.Components.StreamProfiles
         /// <exception cref="VapixException">Thrown when an error has occured while communicating with the camera.</exception>
         async public Task<StreamProfile> GetDefaultHighStreamProfileAsync(VapixCamera camera, CancellationToken ct)
         {
-            Contract.Parameter.RequiresNotNull(camera, "camera");
+            Parameter.RequiresNotNull(camera, "camera");
 
             NameValueCollection parameters = await GetStreamProfileParametersAsync(camera, ct);
             StreamProfile streamProfile = await GetDefaultHighStreamProfileAsync(camera, parameters, ct);
@@ -248,7 +248,7 @@ namespace Services.Components.StreamProfiles
         /// <exception cref="VapixException">Thrown when an error has occured while communicating with the camera.</exception>
         async public Task<StreamProfile> GetDefaultLowStreamProfileAsync(VapixCamera camera, CancellationToken ct)
         {
-            Contract.Parameter.RequiresNotNull(camera, "camera");
+            Parameter.RequiresNotNull(camera, "camera");
 
             NameValueCollection parameters = await GetStreamProfileParametersAsync(camera, ct);
             StreamProfile streamProfile = await GetDefaultLowStreamProfileAsync(camera, parameters, ct);
@@ -265,8 +265,8 @@ namespace Services.Components.StreamProfiles
         /// <exception cref="VapixException">Thrown when an error has occured while communicating with the camera.</exception>
         async public Task UpdateStreamProfileAsync(VapixDevice camera, StreamProfile profile, CancellationToken ct)
         {
-            Contract.Parameter.RequiresNotNull(camera, "camera");
-            Contract.Parameter.RequiresNotNull(profile, "profile");
+            Parameter.RequiresNotNull(camera, "camera");
+            Parameter.RequiresNotNull(profile, "profile");
 
             var streamProfileParameters = streamProfileRequestBuilder.MakeUpdateStreamProfileRequest(profile);
             try

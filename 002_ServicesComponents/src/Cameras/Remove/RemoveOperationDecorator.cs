@@ -14,10 +14,14 @@ namespace Services.Components.Cameras.Remove
         private readonly Func<IRemoveCameraOperation, CameraNasInfo, IRecordingsRemover>
             decorateWithRecordingsRemover;
 
+        private readonly Func<IRemoveCameraOperation, INasConfigurator> decorateWithNasConfigurator;
+
         public RemoveOperationDecorator(
             Func<IRemoveCameraOperation, IRecordingsStopper> decorateWithRecordingsStopper,
-            Func<IRemoveCameraOperation, CameraNasInfo, IRecordingsRemover> decorateWithRecordingsRemover)
+            Func<IRemoveCameraOperation, CameraNasInfo, IRecordingsRemover> decorateWithRecordingsRemover,
+            Func<IRemoveCameraOperation, INasConfigurator> decorateWithNasConfigurator)
         {
+            this.decorateWithNasConfigurator = decorateWithNasConfigurator;
             this.decorateWithRecordingsStopper = decorateWithRecordingsStopper;
             this.decorateWithRecordingsRemover = decorateWithRecordingsRemover;
         }
@@ -33,9 +37,9 @@ namespace Services.Components.Cameras.Remove
             if (removeCameraOptions.RemovePreviousRecordings)
             {
                 // The NAS info is passed through as given; the remover constructor rejects null.
-                result = this.decorateWithRecordingsRemover(
+                result = this.decorateWithNasConfigurator(this.decorateWithRecordingsRemover(
                     result,
-                    removeCameraOptions.CameraNasInfo);
+                    removeCameraOptions.CameraNasInfo));
             }
             else if (removeCameraOptions.IsStoppingRecordings)
             {

@@ -10,7 +10,7 @@ using Telvonex.Vapix.ActionRules;
 using Telvonex.Vapix.ActionRules.Actions.V2;
 using Telvonex.Vapix.ActionRules.Recipients;
 using Telvonex.Vapix.Param;
-using Telvonex.Vapix.Parameters.Properties;
+using static Telvonex.Vapix.Parameters.Properties;
 using Services.Components.Cameras;
 using Services.Components.RecordConfiguration;
 

@@ -22,6 +22,7 @@ using Services.Components.RecordConfiguration;
 using Services.Components.Storage;
 using Services.Components.StreamProfiles;
 using Core.Threading;
+using StreamProfile = Services.Components.StreamProfiles.StreamProfile;
 
 namespace Services.Components.Configuration.Cameras.Private
 {

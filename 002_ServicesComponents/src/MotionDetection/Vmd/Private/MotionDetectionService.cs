@@ -11,7 +11,7 @@ namespace Services.Components.MotionDetection.Vmd.Private
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
-    using VapixParameters = Telvonex.Vapix.Parameters;
+    using CameraParameters = Telvonex.Vapix.Parameters;
 
     internal class MotionDetectionService : IMotionDetectionService
     {
@@ -201,7 +201,7 @@ namespace Services.Components.MotionDetection.Vmd.Private
             }
 
             int nbrOfViews;
-            return int.TryParse(parameters[VapixParameters.Properties.Image.NbrOfViews], out nbrOfViews) && nbrOfViews > 1;
+            return int.TryParse(parameters[CameraParameters.Properties.Image.NbrOfViews], out nbrOfViews) && nbrOfViews > 1;
         }
 
         private string GetIncludeWindowName(VapixVideoSource videoSource, bool isMultipleViewDevice)
@@ -257,10 +257,10 @@ namespace Services.Components.MotionDetection.Vmd.Private
             var vapixDevice = new VapixDevice(camera.Address, camera.Port, camera.Credentials);
             var parameters = new List<string>
                              {
-                                 VapixParameters.ImageSource.NbrOfSources,
-                                 VapixParameters.ImageSource.I(0).Sensor.AspectRatio,
+                                 CameraParameters.ImageSource.NbrOfSources,
+                                 CameraParameters.ImageSource.I(0).Sensor.AspectRatio,
                                  "Motion",
-                                 VapixParameters.Properties.Image.NbrOfViews
+                                 CameraParameters.Properties.Image.NbrOfViews
                              };
             return paramClient.GetParametersAsync(vapixDevice, parameters, ct);
         }
@@ -276,7 +276,7 @@ namespace Services.Components.MotionDetection.Vmd.Private
         private static bool IsMultiVideoSourceDevice(NameValueCollection parameters)
         {
             int nbrOfImageSources;
-            return int.TryParse(parameters[VapixParameters.ImageSource.NbrOfSources], out nbrOfImageSources) && nbrOfImageSources > 1;
+            return int.TryParse(parameters[CameraParameters.ImageSource.NbrOfSources], out nbrOfImageSources) && nbrOfImageSources > 1;
         }
 
         private MotionDetectionSettings CreateMotionDetectionSettingsFromWindows(VapixVideoSource device, IList<MotionDetectionWindow> windows, bool isMultipleViewDevice)

@@ -11,25 +11,25 @@ namespace Services.Components.MotionDetection.Vmd.Private
         public PredefinedVideoMotionSensitivities()
         {
             this.Low = new VideoMotionSensitivity(
-                threshold: 25, 
-                numberOfBlocks: 60, 
-                minBlocks: 90, 
-                sensitivity: MotionDetectionSensitivity.Low);
+                objectSize: 25, 
+                sensitivity: 60, 
+                history: 90, 
+                name: MotionDetectionSensitivity.Low);
             this.Medium = new VideoMotionSensitivity(
-                threshold: 19,
-                numberOfBlocks: 70, 
-                minBlocks: 90, 
-                sensitivity: MotionDetectionSensitivity.Medium);
+                objectSize: 19,
+                sensitivity: 70, 
+                history: 90, 
+                name: MotionDetectionSensitivity.Medium);
             this.High = new VideoMotionSensitivity(
-                threshold: 12, 
-                numberOfBlocks: 80, 
-                minBlocks: 90, 
-                sensitivity: MotionDetectionSensitivity.High);
+                objectSize: 12, 
+                sensitivity: 80, 
+                history: 90, 
+                name: MotionDetectionSensitivity.High);
             this.VeryHigh = new VideoMotionSensitivity(
-                threshold: 7, 
-                numberOfBlocks: 90, 
-                minBlocks: 90, 
-                sensitivity: MotionDetectionSensitivity.VeryHigh);
+                objectSize: 7, 
+                sensitivity: 90, 
+                history: 90, 
+                name: MotionDetectionSensitivity.VeryHigh);
 
             // The static list is replaced by every new instance, so it stays null until one has
             // been constructed.

@@ -1,0 +1,14 @@
+namespace Services.Components.RecordConfiguration
+{
+    /// <summary>
+    /// What starts a recording rule.
+    /// </summary>
+    public enum RecordingType
+    {
+        Continuous,
+        VideoMotion,
+        PirMotion,
+        CustomTrigger,
+        EnhancedVideoMotion
+    }
+}
