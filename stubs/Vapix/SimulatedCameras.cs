@@ -41,7 +41,7 @@ namespace Telvonex.Vapix
 
         public string Model { get; private set; }
 
-        /// <summary>Gives a copy of the parameters whose name is one of the names or lies in one of the groups.</summary>
+        /// <summary>Gives a copy of the parameters whose name is one of the names or lies in one of the groups (names may hold "*").</summary>
         public IDictionary<string, string> GetParameters(IEnumerable<string> names)
         {
             lock (this.syncRoot)
@@ -50,12 +50,14 @@ namespace Telvonex.Vapix
                 foreach (var name in names)
                 {
                     var found = this.parameters.Where(p => p.Key == name || p.Key.StartsWith(name + ".", StringComparison.Ordinal) || MatchesWildcard(p.Key, name)).ToList();
-                    if (!found.Any())
-                    {
-                        throw new VapixProtocolException("Error getting parameter " + name);
-                    }
-
                     found.ForEach(p => result[p.Key] = p.Value);
+                }
+
+                // As the camera's parameter list does, names it lacks are left out; only a request
+                // of which none is known fails.
+                if (!result.Any())
+                {
+                    throw new VapixProtocolException("Error getting parameter " + string.Join(",", names));
                 }
 
                 return result;
