@@ -12,7 +12,7 @@ namespace Services.Components.Firmware
     using Services.Components.SetupParameters;
 
     /// <summary>
-    ///     The members of <see cref="FirmwareListService" />.
+    ///     Tells which of the chosen cameras run older firmware than the cloud catalogue offers.
     /// </summary>
     public interface IFirmwareListService
     {

@@ -17,7 +17,7 @@ namespace Services.Components.InstallCameras
     using Services.Components.InstallCameras.Private;
 
     /// <summary>
-    ///     The members of <see cref="FirmwareInstallation" />.
+    ///     Upgrades an installing camera to the newest released firmware of its model.
     /// </summary>
     public interface IFirmwareInstallation
     {

@@ -8,7 +8,7 @@ namespace Services.Components.InstallCameras
     using Services.Components.InstallCameras.Private;
 
     /// <summary>
-    ///     The members of <see cref="RemoteAccessInstallation" />.
+    ///     Puts the remote access add-on on an installing camera the site does not have yet.
     /// </summary>
     public interface IRemoteAccessInstallation
     {

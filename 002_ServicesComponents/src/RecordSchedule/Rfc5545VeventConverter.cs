@@ -109,7 +109,7 @@ namespace Services.Components.RecordSchedule
             }
             catch (Rfc5545ParseException parseException)
             {
-                Log.Warn("Failed to parse {0} string: {1}", parseException, rfc5545Vevent);
+                Log.Warn("Failed to parse {0} string: {1}", rfc5545Vevent, parseException);
             }
 
             return vevent;

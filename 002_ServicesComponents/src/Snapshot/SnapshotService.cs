@@ -55,7 +55,7 @@ namespace Services.Components.Snapshot
             {
                 // Resolution lookup failures are logged and swallowed so a snapshot can still be
                 // taken at the camera's default size.
-                Log.Warn("Error when acquiring resolutions from {0}:{1} - {2}", address, port, videoSourceIndex, ex);
+                Log.Warn("Error when acquiring resolutions from {0}:{1} - {2}, {3}", address, port, videoSourceIndex, ex);
                 return new List<Resolution>();
             }
         }

@@ -298,7 +298,7 @@ namespace Services.Components.Configuration.Cameras.Private
                     var isStorageAvailable = storageStatus == StorageStatus.NetworkShare || storageStatus == StorageStatus.SDCard;
                     if (isStorageAvailable && selectedStorage != null)
                     {
-                        oldestRecording = await this.GetOldestRecordingAsync(camera, configuration.IsMultiplePortDevice,
+                        oldestRecording = await this.GetOldestRecordingAsync(current, configuration.IsMultiplePortDevice,
                             selectedStorage.DiskId);
                     }
                 }
@@ -339,14 +339,14 @@ namespace Services.Components.Configuration.Cameras.Private
                     status = ConfigurationStatus.ConfigurationNeedsUpdate;
 
                     Log.Warn("Couldn't update Action rules and stream profiles. Camera {0}, video source {1}. {2}",
-                        camera.SerialNumber, camera.VideoSourceIndex, e);
+                        current.SerialNumber, current.VideoSourceIndex, e);
                 }
                 catch (RepairableConfigurationException e)
                 {
                     status = ConfigurationStatus.ConfigurationError;
 
-                    Log.Warn("Configuration error for camera {0}, video source {1}, getting configuration, {2}", camera.SerialNumber,
-                        camera.VideoSourceIndex, e);
+                    Log.Warn("Configuration error for camera {0}, video source {1}, getting configuration, {2}", current.SerialNumber,
+                        current.VideoSourceIndex, e);
                 }
                 var storageInfo = new StorageConfigurationInfo(storageStatus, storageConfigurations, selectedStorage,
                     oldestRecording);
@@ -682,14 +682,16 @@ namespace Services.Components.Configuration.Cameras.Private
                     configurations.Add(new CameraRecordConfiguration(currentContinuous.RecordingType, currentContinuous.StreamProfile,
                               diskId, currentContinuous.IsEnabled, currentContinuous.Schedules,
                               currentContinuous.MotionDetectionWindow,
-                              currentContinuous.ActiveScheduleIds, currentContinuous.PreBuffer, currentContinuous.PostBuffer));
+                              currentContinuous.ActiveScheduleIds, currentContinuous.PreBuffer, currentContinuous.PostBuffer,
+                              currentContinuous.ConditionDescriptions, currentContinuous.EnabledActionRuleNames));
                 }
                 if (currentMotion != null && currentMotion.StorageId != diskId)
                 {
                     configurations.Add(new CameraRecordConfiguration(currentMotion.RecordingType, currentMotion.StreamProfile,
                               diskId, currentMotion.IsEnabled, currentMotion.Schedules,
                               currentMotion.MotionDetectionWindow,
-                              currentMotion.ActiveScheduleIds, currentMotion.PreBuffer, currentMotion.PostBuffer));
+                              currentMotion.ActiveScheduleIds, currentMotion.PreBuffer, currentMotion.PostBuffer,
+                              currentMotion.ConditionDescriptions, currentMotion.EnabledActionRuleNames));
                 }
                 if (configurations.Any())
                 {
