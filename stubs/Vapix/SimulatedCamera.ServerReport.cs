@@ -37,7 +37,7 @@ namespace Telvonex.Vapix
                 }
 
                 report.Append("----- Applications -----\n");
-                foreach (var application in this.applications)
+                foreach (var application in this.applicationConfigurations.Keys)
                 {
                     report.Append(application).Append('\n');
                 }
