@@ -16,6 +16,7 @@ namespace Example
 
     using Telvonex.Core.DependencyInjection;
     using Telvonex.Vapix;
+    using Telvonex.Vapix.Users;
 
     /// <summary>
     ///     The example: builds the client's container, makes the given name the current site,
@@ -87,6 +88,8 @@ namespace Example
         private static void LogIn()
         {
             var camera = SimulatedCameras.Add("127.0.0.1", 8080, "ACCC8E000001", "TQ-1", "camera-pw");
+            // As installed by the client: its administrator account beside the factory root.
+            camera.SetUser(new User("admin", UserGroup.Admin, password: "camera-pw"), false);
             Console.WriteLine("Simulated camera {0} ({1}) at {2}:{3}", camera.SerialNumber, camera.Model, camera.Address, camera.Port);
 
             using (var container = CompositionRoot.Build())

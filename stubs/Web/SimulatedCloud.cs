@@ -7,6 +7,7 @@ namespace Telvonex.Web
     using System.Collections.Generic;
     using System.Linq;
 
+    using Telvonex.Web.Firmware;
     using Telvonex.Web.OAuth;
     using Telvonex.Web.Sites;
     using Telvonex.Web.WebService;
@@ -62,6 +63,9 @@ namespace Telvonex.Web
 
         private readonly List<CloudAccount> accounts = new List<CloudAccount>();
 
+        /// <summary>The firmware the cloud offers for download.</summary>
+        private readonly List<FirmwareImage> firmware = new List<FirmwareImage>();
+
         /// <summary>Starts an empty cloud at the host, replacing any cloud there.</summary>
         public static SimulatedCloud Add(Uri host)
         {
@@ -92,6 +96,42 @@ namespace Telvonex.Web
             }
 
             return account;
+        }
+
+        /// <summary>Releases a firmware image of a product model in the catalogue.</summary>
+        public void AddFirmware(string product, string version, byte[] image)
+        {
+            lock (this.firmware)
+            {
+                this.firmware.Add(new FirmwareImage(product, version, image));
+            }
+        }
+
+        /// <summary>
+        ///     Gives the firmware released by the cloud that knows the token, or throws as
+        ///     <see cref="Connect" /> does.
+        /// </summary>
+        internal static IList<FirmwareImage> ConnectFirmware(ITelvonexWebServiceHostsService hosts, TokenCredentials credentials)
+        {
+            var account = Connect(hosts, credentials);
+            SimulatedCloud cloud;
+            lock (Clouds)
+            {
+                cloud = Clouds.Values.First(c => c.HasAccount(account));
+            }
+
+            lock (cloud.firmware)
+            {
+                return cloud.firmware.ToList();
+            }
+        }
+
+        private bool HasAccount(CloudAccount account)
+        {
+            lock (this.accounts)
+            {
+                return this.accounts.Contains(account);
+            }
         }
 
         /// <summary>

@@ -40,10 +40,13 @@ namespace Services.Components.Cameras
         }
     }
 
+    /// <summary>
+    ///     The client's own administrator account, which installation adds beside the factory root.
+    /// </summary>
     internal class AdminUserNameSetting : ApplicationReadOnlySetting<string>, IAdminUserNameSetting
     {
         public AdminUserNameSetting()
-            : base(DefaultCredentials.TelvonexUserName)
+            : base("admin")
         {
         }
     }

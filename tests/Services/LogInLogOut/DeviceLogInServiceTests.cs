@@ -23,6 +23,7 @@ namespace Tests.Services.LogInLogOut
         public void ThePasswordGivesTheLevelOfItsAccount(string password, LogInResultForDevice result, UserAccessLevel level)
         {
             var camera = SimulatedCameras.Add("127.0.0.1", 8201, "ACCC21", "P1448", "admin-pw");
+            camera.SetUser(new User("admin", UserGroup.Admin, password: "admin-pw"), false);
             camera.SetUser(new User("operator", UserGroup.Viewer, password: "operator-pw"), false);
             camera.SetUser(new User("viewer", UserGroup.Viewer, password: "viewer-pw"), false);
             using (var container = Container.Build())
@@ -36,7 +37,7 @@ namespace Tests.Services.LogInLogOut
         [Fact]
         public void AnAbsentCameraGivesNoContactAndAnotherCameraIsTheWrongDevice()
         {
-            SimulatedCameras.Add("127.0.0.1", 8202, "ACCC22", "P1448", "admin-pw");
+            SimulatedCameras.Add("127.0.0.1", 8202, "ACCC22", "P1448", "admin-pw").SetUser(new User("admin", UserGroup.Admin, password: "admin-pw"), false);
             using (var container = Container.Build())
             {
                 var service = container.Resolve<IDeviceLogInService>();

@@ -45,7 +45,7 @@ namespace Tests.Services.UserAccess
                 var service = container.Resolve<ICurrentUserService>();
                 Assert.Null(service.CurrentUserName);
                 service.SetCurrentUser(UserAccessLevel.Administrator);
-                Assert.Equal("root", service.CurrentUserName);
+                Assert.Equal("admin", service.CurrentUserName);
             }
         }
     }
