@@ -1,6 +1,6 @@
 // Stand-in for the cloud SDK's firmware catalogue types (Telvonex.Web.Firmware): a product model with
-// its released firmware versions. The catalogue and download calls take the sign-in token of the
-// cloud stand-in (Telvonex.Web.OAuth) and come with it.
+// its released firmware versions. The catalogue and download calls (FirmwareService.cs) take the
+// sign-in token of the cloud stand-in (Telvonex.Web.OAuth).
 namespace Telvonex.Web.Firmware
 {
     using System;
