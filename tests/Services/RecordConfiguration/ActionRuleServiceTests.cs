@@ -1,0 +1,43 @@
+namespace Tests.Services.RecordConfiguration
+{
+    using System.Linq;
+    using System.Threading;
+
+    using Autofac;
+
+    using global::Services.Components.RecordConfiguration;
+
+    using Telvonex.Vapix;
+    using Telvonex.Vapix.ActionRules;
+    using Telvonex.Vapix.ActionRules.Actions.V2;
+
+    using Tests.Services.Configuration;
+
+    using Xunit;
+
+    public class ActionRuleServiceTests
+    {
+        [Fact]
+        public void TheClientsRulesAreListedDisabledAndRemovedWhileOthersStay()
+        {
+            using (var container = Container.Build())
+            {
+                var camera = InstalledCameras.ToVapixCamera(InstalledCameras.Add(container, 8432, "ACCC72"));
+                container.Resolve<IActionRuleClient>().AddActionRuleAsync(camera, new ActionRule("Doorbell", true, new RecordToLocalStorageUnlimited("Ring", "streamprofile=Door", 0, 0, SimulatedCamera.SdCardDiskId))).Wait();
+                var service = container.Resolve<IActionRuleService>();
+
+                var disabled = service.DisableActionRulesAsync(camera, new[] { "ACC_ContinuousRecording" }, CancellationToken.None).Result;
+                var nothingDisabled = service.DisableActionRulesAsync(camera, new[] { "Doorbell2" }, CancellationToken.None).Result;
+                var continuous = service.ListActionRulesFilterOnNameAsync(camera, new[] { "ACC_ContinuousRecording" }, CancellationToken.None).Result.Single();
+                var recording = service.ListAllRecordingActionRulesOnDeviceAsync(camera, CancellationToken.None).Result.Select(r => r.Name).OrderBy(n => n).ToArray();
+                service.RemoveAllAccActionRulesOnDeviceAsync(camera, CancellationToken.None).Wait();
+
+                Assert.True(disabled);
+                Assert.False(nothingDisabled);
+                Assert.False(continuous.IsEnabled);
+                Assert.Equal(new[] { "ACC_ContinuousRecording", "ACC_MotionRecording" }, recording);
+                Assert.Equal(new[] { "Doorbell" }, SimulatedCameras.Find(camera).GetActionRules().Select(r => r.Name).ToArray());
+            }
+        }
+    }
+}
