@@ -1,18 +1,16 @@
 namespace Tests.Services.Configuration
 {
+    using System;
     using System.Linq;
-    using System.Net;
 
     using Autofac;
 
     using global::Services.Components.AudioConfiguration;
-    using global::Services.Components.CameraCapabilities;
-    using global::Services.Components.Cameras;
     using global::Services.Components.Configuration.Cameras;
-    using global::Services.Components.InstallCameras;
     using global::Services.Components.RecordConfiguration;
 
     using Telvonex.Vapix;
+    using Telvonex.Vapix.Recordings;
 
     using Xunit;
 
@@ -21,13 +19,14 @@ namespace Tests.Services.Configuration
         [Fact]
         public void AnInstalledCamerasWholeSetupIsRead()
         {
-            TestCameras.AddFactoryCamera(8411, "ACCC51");
-            var camera = new Camera(CameraId.NewId(), "Entrance", "127.0.0.1", 8411, "ACCC51", new NetworkCredential("root", "pass"), 0);
             using (var container = Container.Build())
             {
-                var vapixCamera = CameraConvert.ToVapixCamera(camera, false, false);
-                container.Resolve<IStreamProfileActionRuleInstallation>().InstallAsync(vapixCamera, SimulatedCamera.SdCardDiskId).Wait();
-                container.Resolve<ICapabilitiesService>().AddCameras(new[] { camera });
+                var camera = InstalledCameras.Add(container, 8411, "ACCC51");
+                var simulated = SimulatedCameras.Find(InstalledCameras.ToVapixCamera(camera));
+                foreach (var day in new[] { 3, 2 })
+                {
+                    simulated.AddRecording(new VapixRecording("rec" + day, SimulatedCamera.SdCardDiskId, "continuous", 0, new DateTime(2024, 5, day, 0, 0, 0, DateTimeKind.Utc), null, null, RecordingStatus.Completed, false, new VideoInfo(640, 360, "15:1")));
+                }
 
                 var configuration = container.Resolve<IConfigurationTaskBuilder>().GetCameraConfigurationAsync(camera).Result;
 
@@ -37,6 +36,7 @@ namespace Tests.Services.Configuration
                 Assert.Equal(SimulatedCamera.SdCardDiskId, configuration.SelectedStorageConfiguration.DiskId);
                 Assert.Equal(CameraAudioStatus.Disabled, configuration.CameraAudioStatus);
                 Assert.True(configuration.IsRotationSupported);
+                Assert.Equal(new DateTime(2024, 5, 2, 0, 0, 0, DateTimeKind.Utc), configuration.OldestRecording);
                 Assert.Equal(new[] { "ACC_High", "ACC_Low" }, configuration.StreamProfiles.Select(profile => profile.Name).ToArray());
                 Assert.Equal(new[] { "1920x1080", "640x360" }, configuration.StreamProfiles.Select(profile => profile.VideoResolution.ToString()).ToArray());
                 Assert.True(configuration.ContinuousRecordConfiguration.IsEnabled);

@@ -39,5 +39,22 @@ namespace Tests.Services.RecordConfiguration
                 Assert.IsType<RepairableConfigurationException>(error.InnerException);
             }
         }
+
+        [Fact]
+        public void AProfileOfAnotherEncodingIsUpgradedWhenRead()
+        {
+            using (var container = Container.Build())
+            {
+                var camera = InstalledCameras.ToVapixCamera(InstalledCameras.Add(container, 8433, "ACCC73"));
+                var profiles = container.Resolve<IStreamProfileService>();
+                var low = profiles.TryGetStreamProfileAsync(camera, "ACC_Low", CancellationToken.None).Result;
+                profiles.UpdateStreamProfileAsync(camera, new StreamProfile(low.Name, low.Id, low.Description, low.FrameRate, low.VideoResolution, "mjpeg", low.AdditionalParameters), CancellationToken.None).Wait();
+
+                var read = container.Resolve<IRecordConfigurationService>().GetCameraRecordConfigurationAsync(camera, CancellationToken.None).Result;
+
+                Assert.Equal("h264", read.Single(c => c.RecordingType == RecordingType.Continuous).StreamProfile.VideoEncoding);
+                Assert.Equal("h264", profiles.TryGetStreamProfileAsync(camera, "ACC_Low", CancellationToken.None).Result.VideoEncoding);
+            }
+        }
     }
 }
