@@ -22,10 +22,10 @@ namespace Tests.Services.CameraCapabilities
         [Fact]
         public void ACamerasCapabilitiesAreReadOnceItIsAdded()
         {
-            var simulated = TestCameras.AddFactoryCamera(8421, "ACCC61");
+            var simulated = TestCameras.AddFactoryCamera(8821, "ACCE61");
             simulated.PtzCapabilities = new PtzCapabilities(true, true, false);
             simulated.SetParameters(new Dictionary<string, string> { { "PIRSensor.Sensitivity", "50" } });
-            var camera = NewCamera(8421, "ACCC61");
+            var camera = NewCamera(8821, "ACCE61");
             using (var container = Container.Build())
             {
                 var service = container.Resolve<ICapabilitiesService>();
@@ -46,8 +46,8 @@ namespace Tests.Services.CameraCapabilities
         [Fact]
         public void AnUnreachableCameraIsRetriedUntilItAnswersAndARemovedOneFails()
         {
-            var camera = NewCamera(8422, "ACCC62");
-            SimulatedCameras.Remove("127.0.0.1", 8422);
+            var camera = NewCamera(8822, "ACCE62");
+            SimulatedCameras.Remove("127.0.0.1", 8822);
             using (var container = Container.Build())
             {
                 var service = container.Resolve<ICapabilitiesService>(new NamedParameter("reconnectInterval", 0.5));
@@ -55,7 +55,7 @@ namespace Tests.Services.CameraCapabilities
                 var first = service.GetCapabilitiesAsync(camera.Id);
 
                 var error = Assert.Throws<AggregateException>(() => first.Wait());
-                TestCameras.AddFactoryCamera(8422, "ACCC62");
+                TestCameras.AddFactoryCamera(8822, "ACCE62");
                 var retried = service.GetCapabilitiesAsync(camera.Id).Result;
                 service.RemoveCameras(new[] { camera });
 
@@ -68,8 +68,8 @@ namespace Tests.Services.CameraCapabilities
         [Fact]
         public void ResolutionsAreCachedPerAddressAndPortUntilCleared()
         {
-            var simulated = TestCameras.AddFactoryCamera(8423, "ACCC63");
-            var camera = NewCamera(8423, "ACCC63");
+            var simulated = TestCameras.AddFactoryCamera(8823, "ACCE63");
+            var camera = NewCamera(8823, "ACCE63");
             using (var container = Container.Build())
             {
                 var service = container.Resolve<IResolutionsService>();

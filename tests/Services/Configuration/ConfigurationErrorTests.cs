@@ -34,7 +34,7 @@ namespace Tests.Services.Configuration
         {
             using (var container = Container.Build())
             {
-                var camera = InstalledCameras.Add(container, 8415, "ACCC55");
+                var camera = InstalledCameras.Add(container, 8815, "ACCE55");
                 var vapixCamera = InstalledCameras.ToVapixCamera(camera);
                 var actionRules = container.Resolve<IActionRuleService>();
                 var profiles = container.Resolve<IStreamProfileService>();

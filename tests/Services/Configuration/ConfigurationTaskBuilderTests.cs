@@ -21,7 +21,7 @@ namespace Tests.Services.Configuration
         {
             using (var container = Container.Build())
             {
-                var camera = InstalledCameras.Add(container, 8411, "ACCC51");
+                var camera = InstalledCameras.Add(container, 8811, "ACCE51");
                 var simulated = SimulatedCameras.Find(InstalledCameras.ToVapixCamera(camera));
                 foreach (var day in new[] { 3, 2 })
                 {

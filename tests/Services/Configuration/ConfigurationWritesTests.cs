@@ -29,7 +29,7 @@ namespace Tests.Services.Configuration
         {
             using (var container = Container.Build())
             {
-                var camera = InstalledCameras.Add(container, 8412, "ACCC52");
+                var camera = InstalledCameras.Add(container, 8812, "ACCE52");
                 var builder = container.Resolve<IConfigurationTaskBuilder>();
                 var stored = builder.GetCameraConfigurationAsync(camera).Result;
 
@@ -61,8 +61,8 @@ namespace Tests.Services.Configuration
         [Fact]
         public void StorageSetOnACameraWithoutRulesInstallsThemOnThatDisk()
         {
-            TestCameras.AddFactoryCamera(8413, "ACCC53");
-            var camera = new Camera(CameraId.NewId(), "Yard", "127.0.0.1", 8413, "ACCC53", new NetworkCredential("root", "pass"), 0);
+            TestCameras.AddFactoryCamera(8813, "ACCE53");
+            var camera = new Camera(CameraId.NewId(), "Yard", "127.0.0.1", 8813, "ACCE53", new NetworkCredential("root", "pass"), 0);
             using (var container = Container.Build())
             {
                 container.Resolve<ICapabilitiesService>().AddCameras(new[] { camera });
@@ -85,7 +85,7 @@ namespace Tests.Services.Configuration
         {
             using (var container = Container.Build())
             {
-                var camera = InstalledCameras.Add(container, 8414, "ACCC54");
+                var camera = InstalledCameras.Add(container, 8814, "ACCE54");
                 var vapixCamera = InstalledCameras.ToVapixCamera(camera);
                 var builder = container.Resolve<IConfigurationTaskBuilder>();
                 var actionRules = container.Resolve<IActionRuleService>();

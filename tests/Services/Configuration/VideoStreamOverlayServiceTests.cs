@@ -15,7 +15,7 @@ namespace Tests.Services.Configuration
         {
             using (var container = Container.Build())
             {
-                var camera = InstalledCameras.Add(container, 8416, "ACCC56");
+                var camera = InstalledCameras.Add(container, 8816, "ACCE56");
                 var service = container.Resolve<IVideoStreamOverlayService>();
                 var configuration = container.Resolve<IConfigurationTaskBuilder>().GetCameraConfigurationAsync(camera).Result;
 

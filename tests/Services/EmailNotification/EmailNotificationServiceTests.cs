@@ -29,7 +29,7 @@ namespace Tests.Services.EmailNotification
         {
             using (var container = Container.Build())
             {
-                var cameras = AddCameras(container, 8461);
+                var cameras = AddCameras(container, 8861);
                 var service = container.Resolve<IEmailNotificationService>();
                 var configuration = Configuration("127.0.0.1", 25);
 
@@ -53,7 +53,7 @@ namespace Tests.Services.EmailNotification
             using (var container = Container.Build())
             using (var server = new SmtpResponder())
             {
-                AddCameras(container, 8463);
+                AddCameras(container, 8863);
 
                 var results = container.Resolve<IEmailTestService>().SendTestEmailAsync(true, Configuration("127.0.0.1", server.Port), CancellationToken.None).Result.ToList();
                 var single = container.Resolve<IEmailTestService>().SendTestEmailAsync(false, Configuration("127.0.0.1", server.Port), CancellationToken.None).Result.Single();
@@ -67,10 +67,10 @@ namespace Tests.Services.EmailNotification
         /// <summary>An installed camera that mails and records without time limit, and one that cannot mail.</summary>
         private static IList<Camera> AddCameras(IContainer container, int port)
         {
-            var mailing = TestCameras.AddFactoryCamera(port, "ACCCA" + port);
+            var mailing = TestCameras.AddFactoryCamera(port, "ACCEA" + port);
             mailing.ActionTemplateIds.Remove(RecordToLocalStorage.TemplateId);
             mailing.SetParameters(new Dictionary<string, string> { { "Properties.Tampering.Tampering", "yes" } });
-            var silent = TestCameras.AddFactoryCamera(port + 1, "ACCCB" + port);
+            var silent = TestCameras.AddFactoryCamera(port + 1, "ACCEB" + port);
             silent.ActionTemplateIds.Remove(SendImagesFixed.TemplateId);
             silent.SetParameters(new Dictionary<string, string> { { "Properties.Tampering.Tampering", "no" } });
             var cameras = new[] { port, port + 1 }.Select(p => new Camera(CameraId.NewId(), "Camera " + p, "127.0.0.1", p, SimulatedCameras.Find(new VapixDevice("127.0.0.1", p, null)).SerialNumber, new NetworkCredential("root", "pass"), 0)).ToList();

@@ -18,8 +18,8 @@ namespace Tests.Services.MotionDetection
         [Fact]
         public void TheDefaultWindowIsAddedOnceFoundAndRemoved()
         {
-            TestCameras.AddFactoryCamera(8452, "ACCC92");
-            var source = new VapixVideoSource("127.0.0.1", 8452, new NetworkCredential("root", "pass"), 0, false);
+            TestCameras.AddFactoryCamera(8852, "ACCE92");
+            var source = new VapixVideoSource("127.0.0.1", 8852, new NetworkCredential("root", "pass"), 0, false);
             using (var container = Container.Build())
             {
                 var service = container.Resolve<IMotionDetectionService>();
@@ -40,8 +40,8 @@ namespace Tests.Services.MotionDetection
         [Fact]
         public void SensitivityAndWindowsAreWrittenAndReadBack()
         {
-            TestCameras.AddFactoryCamera(8453, "ACCC93");
-            var camera = new Camera(CameraId.NewId(), "Hall", "127.0.0.1", 8453, "ACCC93", new NetworkCredential("root", "pass"), 0);
+            TestCameras.AddFactoryCamera(8853, "ACCE93");
+            var camera = new Camera(CameraId.NewId(), "Hall", "127.0.0.1", 8853, "ACCE93", new NetworkCredential("root", "pass"), 0);
             var include = new Rectangle(1000, 2000, 5000, 6000);
             using (var container = Container.Build())
             {

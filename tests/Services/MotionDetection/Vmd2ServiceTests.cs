@@ -16,12 +16,12 @@ namespace Tests.Services.MotionDetection
 
     public class Vmd2ServiceTests
     {
-        private static readonly VapixDevice Device = new VapixDevice("127.0.0.1", 8451, new NetworkCredential("root", "pass"));
+        private static readonly VapixDevice Device = new VapixDevice("127.0.0.1", 8851, new NetworkCredential("root", "pass"));
 
         [Fact]
         public void TheInstalledApplicationIsStartedConfiguredAndStopped()
         {
-            TestCameras.AddFactoryCamera(8451, "ACCC91").InstallApplication("VideoMotionDetection", XDocument.Parse("<config><namedObjects /><rules><rule name=\"detection_0\" /></rules></config>"));
+            TestCameras.AddFactoryCamera(8851, "ACCE91").InstallApplication("VideoMotionDetection", XDocument.Parse("<config><namedObjects /><rules><rule name=\"detection_0\" /></rules></config>"));
             var area = new[] { new PointF(0.5f, 0.5f), new PointF(0.5f, -0.5f), new PointF(-0.5f, -0.5f) };
             using (var container = Container.Build())
             {
@@ -43,14 +43,14 @@ namespace Tests.Services.MotionDetection
         [Fact]
         public void WithoutThePackageInTheEntryAssemblyOrTheCameraTheInstallFails()
         {
-            TestCameras.AddFactoryCamera(8451, "ACCC91");
+            TestCameras.AddFactoryCamera(8851, "ACCE91");
             using (var container = Container.Build())
             {
                 var service = container.Resolve<IVmd2Service>();
 
                 Assert.Equal(Vmd2Status.Error, service.InstallAndStartAsync(Device, CancellationToken.None).Result);
-                Assert.Equal(Vmd2Status.NoContact, service.InstallAndStartAsync(new VapixDevice("127.0.0.1", 8459, Device.Credentials), CancellationToken.None).Result);
-                Assert.Equal(Vmd2Status.InvalidCredentials, service.StopAsync(new VapixDevice("127.0.0.1", 8451, new NetworkCredential("root", "wrong")), CancellationToken.None).Result);
+                Assert.Equal(Vmd2Status.NoContact, service.InstallAndStartAsync(new VapixDevice("127.0.0.1", 8859, Device.Credentials), CancellationToken.None).Result);
+                Assert.Equal(Vmd2Status.InvalidCredentials, service.StopAsync(new VapixDevice("127.0.0.1", 8851, new NetworkCredential("root", "wrong")), CancellationToken.None).Result);
             }
         }
     }

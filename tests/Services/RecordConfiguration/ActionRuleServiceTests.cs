@@ -22,7 +22,7 @@ namespace Tests.Services.RecordConfiguration
         {
             using (var container = Container.Build())
             {
-                var camera = InstalledCameras.ToVapixCamera(InstalledCameras.Add(container, 8432, "ACCC72"));
+                var camera = InstalledCameras.ToVapixCamera(InstalledCameras.Add(container, 8832, "ACCE72"));
                 container.Resolve<IActionRuleClient>().AddActionRuleAsync(camera, new ActionRule("Doorbell", true, new RecordToLocalStorageUnlimited("Ring", "streamprofile=Door", 0, 0, SimulatedCamera.SdCardDiskId))).Wait();
                 var service = container.Resolve<IActionRuleService>();
 

@@ -20,7 +20,7 @@ namespace Tests.Services.RecordConfiguration
         {
             using (var container = Container.Build())
             {
-                var camera = InstalledCameras.ToVapixCamera(InstalledCameras.Add(container, 8431, "ACCC71"));
+                var camera = InstalledCameras.ToVapixCamera(InstalledCameras.Add(container, 8831, "ACCE71"));
                 var service = container.Resolve<IRecordConfigurationService>();
                 var continuous = service.GetCameraRecordConfigurationAsync(camera, CancellationToken.None).Result.Single(c => c.RecordingType == RecordingType.Continuous);
 
@@ -45,7 +45,7 @@ namespace Tests.Services.RecordConfiguration
         {
             using (var container = Container.Build())
             {
-                var camera = InstalledCameras.ToVapixCamera(InstalledCameras.Add(container, 8433, "ACCC73"));
+                var camera = InstalledCameras.ToVapixCamera(InstalledCameras.Add(container, 8833, "ACCE73"));
                 var profiles = container.Resolve<IStreamProfileService>();
                 var low = profiles.TryGetStreamProfileAsync(camera, "ACC_Low", CancellationToken.None).Result;
                 profiles.UpdateStreamProfileAsync(camera, new StreamProfile(low.Name, low.Id, low.Description, low.FrameRate, low.VideoResolution, "mjpeg", low.AdditionalParameters), CancellationToken.None).Wait();

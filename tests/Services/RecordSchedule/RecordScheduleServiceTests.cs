@@ -19,7 +19,7 @@ namespace Tests.Services.RecordSchedule
         [Fact]
         public void WeeklySchedulesAreAddedListedAndRemovedAndOthersHidden()
         {
-            var camera = TestCameras.AddFactoryCamera(8441, "ACCC81");
+            var camera = TestCameras.AddFactoryCamera(8841, "ACCE81");
             camera.AddSchedule(new Schedule("Monthly", "DTSTART:19700101T080000\r\nDTEND:19700101T090000\r\nRRULE:FREQ=MONTHLY"));
             var credentials = new NetworkCredential("root", "pass");
             using (var container = Container.Build())
@@ -27,17 +27,17 @@ namespace Tests.Services.RecordSchedule
                 var service = container.Resolve<IRecordScheduleService>();
                 var weekdays = new WeeklySchedule("Office", TimeSpan.FromHours(8), TimeSpan.FromHours(17.5), Days(DayOfWeek.Monday, DayOfWeek.Friday));
 
-                var officeId = service.AddRecordScheduleAsync("127.0.0.1", 8441, credentials, weekdays).Result;
-                var nightsId = service.AddRecordScheduleAsync("127.0.0.1", 8441, credentials, new WeeklySchedule("Nights", TimeSpan.FromHours(22), TimeSpan.FromHours(24), Days(DayOfWeek.Saturday))).Result;
-                var listed = service.ListRecordSchedulesAsync("127.0.0.1", 8441, credentials, CancellationToken.None).Result;
-                service.RemoveRecordScheduleAsync("127.0.0.1", 8441, credentials, officeId).Wait();
+                var officeId = service.AddRecordScheduleAsync("127.0.0.1", 8841, credentials, weekdays).Result;
+                var nightsId = service.AddRecordScheduleAsync("127.0.0.1", 8841, credentials, new WeeklySchedule("Nights", TimeSpan.FromHours(22), TimeSpan.FromHours(24), Days(DayOfWeek.Saturday))).Result;
+                var listed = service.ListRecordSchedulesAsync("127.0.0.1", 8841, credentials, CancellationToken.None).Result;
+                service.RemoveRecordScheduleAsync("127.0.0.1", 8841, credentials, officeId).Wait();
 
                 Assert.Equal(new[] { "Office", "Nights" }, listed.Select(s => s.Name).ToArray());
                 Assert.Equal(officeId, listed[0].Id);
                 Assert.Equal(TimeSpan.FromHours(17.5), listed[0].EndTime);
                 Assert.Equal(new[] { DayOfWeek.Monday, DayOfWeek.Friday }, listed[0].Days.ToArray());
                 Assert.Equal(TimeSpan.FromHours(24), listed[1].EndTime);
-                Assert.Equal(new[] { nightsId }, service.ListRecordSchedulesAsync("127.0.0.1", 8441, credentials, CancellationToken.None).Result.Select(s => s.Id).ToArray());
+                Assert.Equal(new[] { nightsId }, service.ListRecordSchedulesAsync("127.0.0.1", 8841, credentials, CancellationToken.None).Result.Select(s => s.Id).ToArray());
             }
         }
 

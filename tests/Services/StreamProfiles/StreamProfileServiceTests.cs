@@ -17,7 +17,7 @@ namespace Tests.Services.StreamProfiles
         [Fact]
         public void EveryViewGetsDefaultProfilesOfItsShapeWhichCanBeUpdatedAndRemoved()
         {
-            var simulated = TestCameras.AddFactoryCamera(8417, "ACCC57");
+            var simulated = TestCameras.AddFactoryCamera(8817, "ACCE57");
             simulated.SetParameters(new Dictionary<string, string>
             {
                 { "Properties.Image.NbrOfViews", "2" },
@@ -25,8 +25,8 @@ namespace Tests.Services.StreamProfiles
                 { "Image.I1.Appearance.Resolution", "800x600" }
             });
             var credentials = new NetworkCredential("root", "pass");
-            var overview = new VapixCamera("ACCC57", "127.0.0.1", 8417, credentials, 0, true, true);
-            var view = new VapixCamera("ACCC57", "127.0.0.1", 8417, credentials, 1, true, true);
+            var overview = new VapixCamera("ACCE57", "127.0.0.1", 8817, credentials, 0, true, true);
+            var view = new VapixCamera("ACCE57", "127.0.0.1", 8817, credentials, 1, true, true);
             using (var container = Container.Build())
             {
                 var service = container.Resolve<IStreamProfileService>();
