@@ -10,6 +10,8 @@ namespace Tests.Services.StreamProfiles
     using global::Services.Components.Cameras;
     using global::Services.Components.StreamProfiles;
 
+    using Telvonex.Vapix;
+
     using Xunit;
 
     public class StreamProfileServiceTests
@@ -43,6 +45,42 @@ namespace Tests.Services.StreamProfiles
                 Assert.Equal("640x480", low.VideoResolution.ToString());
                 Assert.Equal(8, updated.FrameRate);
                 Assert.Equal(new[] { "ACC_High", "ACC_Low" }, service.GetStreamProfilesContainingNamesAsync(view, new[] { "ACC_" }, CancellationToken.None).Result.Select(p => p.Name).OrderBy(n => n).ToArray());
+            }
+        }
+
+        [Fact]
+        public void AMultiViewCameraShortOfOneSlotGivesUpItsPredefinedProfileAndShorterRefuses()
+        {
+            var credentials = new NetworkCredential("root", "pass");
+            var overview = new VapixCamera("ACCE59", "127.0.0.1", 8819, credentials, 0, true, true);
+            using (var container = Container.Build())
+            {
+                var service = container.Resolve<IStreamProfileService>();
+                foreach (var maxGroups in new[] { "2", "1" })
+                {
+                    TestCameras.AddFactoryCamera(8819, "ACCE59").SetParameters(new Dictionary<string, string>
+                    {
+                        { "Properties.Image.NbrOfViews", "2" },
+                        { "StreamProfile.MaxGroups", maxGroups },
+                        { "StreamProfile.S0.Name", "Bandwidth-Panorama" },
+                        { "StreamProfile.S0.Description", "Predefined" },
+                        { "StreamProfile.S0.Parameters", "resolution=1920x1080" }
+                    });
+
+                    var created = Record.Exception(() => service.CreateDefaultStreamProfilesAsync(overview, CancellationToken.None).Wait());
+                    var names = service.GetStreamProfilesContainingNamesAsync(overview, new[] { "-", "ACC_" }, CancellationToken.None).Result.Select(p => p.Name).ToArray();
+
+                    if (maxGroups == "2")
+                    {
+                        Assert.Null(created);
+                        Assert.Equal(new[] { "ACC_High", "ACC_Low" }, names.OrderBy(n => n).ToArray());
+                    }
+                    else
+                    {
+                        Assert.IsType<VapixException>(created.InnerException);
+                        Assert.Equal(new[] { "Bandwidth-Panorama" }, names);
+                    }
+                }
             }
         }
     }
