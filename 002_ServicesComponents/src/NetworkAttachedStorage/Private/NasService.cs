@@ -78,16 +78,22 @@ namespace Services.Components.NetworkAttachedStorage.Private
                 var volume = (await nasApi.ListVolumesAsync(token, ct)).First(v => v.VolumeId == share.VolumeId);
                 var activeSerials = cameraNasInfos.Where(info => info.IsActiveToConfigure).Select(info => info.CameraSerialNumber).ToList();
                 var quota = this.nasUserService.CalculateDefaultQuotaForUsers(activeSerials, this.nasUserService.ExtractCameraUsers(allUsers, cameraNasInfos), volume);
+                var serialsWithUsersOnCamera = this.nasUserService.GetCameraSerialsWithExistingNasUsers(cameraNasInfos, token, shareName).ToList();
                 var users = activeSerials.Select(
                     serial =>
                     {
                         var userName = this.nasUserService.CreateUserName(serial);
                         var existing = allUsers.FirstOrDefault(user => string.Equals(user.UserName, userName, StringComparison.OrdinalIgnoreCase));
-                        return new CameraNasUser(serial, userName, this.nasUserService.CreatePassword(), quota, existing == null ? 0 : existing.QuotaUsedSizeMB, existing != null, new[] { shareName });
+
+                        // A camera that already records with its user keeps that user's password.
+                        var password = existing != null && serialsWithUsersOnCamera.Contains(serial)
+                            ? cameraNasInfos.First(info => info.CameraSerialNumber == serial).NasCredentials.Password
+                            : this.nasUserService.CreatePassword();
+                        return new CameraNasUser(serial, userName, password, quota, existing == null ? 0 : existing.QuotaUsedSizeMB, existing != null, new[] { shareName });
                     }).ToList();
 
                 Log.Info("NAS {0}: {1} camera users with {2} MB each", host, users.Count, quota);
-                return new NasConfiguration(nasApi, token, this.nasUserService.GetCameraSerialsWithExistingNasUsers(cameraNasInfos, token, shareName), cameraNasInfos, allUsers, users);
+                return new NasConfiguration(nasApi, token, serialsWithUsersOnCamera, cameraNasInfos, allUsers, users);
             }
             catch (Exception e) when (e is WebException || e is NasException)
             {
@@ -171,7 +177,9 @@ namespace Services.Components.NetworkAttachedStorage.Private
                     return NasCommunicationResult.CommunicationError;
                 }
 
-                await nasApi.GetNasDeviceTokenAsync(host, networkCredentials, ct);
+                // Some NAS APIs check the credentials only with the first call that uses the token.
+                var token = await nasApi.GetNasDeviceTokenAsync(host, networkCredentials, ct);
+                await nasApi.ListUsersAsync(token, ct);
                 return NasCommunicationResult.Ok;
             }
             catch (Exception e) when (e is WebException || e is NasException)
