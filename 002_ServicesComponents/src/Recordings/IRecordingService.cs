@@ -8,6 +8,7 @@ namespace Services.Components.Recordings
     using System.Threading.Tasks;
     using Telvonex.Core;
     using Telvonex.Core.Contracts;
+    using Telvonex.Core.DependencyInjection;
     using Telvonex.Core.Logging;
     using Telvonex.Vapix;
     using Telvonex.Vapix.Recordings;
@@ -17,8 +18,10 @@ namespace Services.Components.Recordings
     using RecordConfiguration;
 
     /// <summary>
-    ///     The members of <see cref="RecordingService" />.
+    ///     The members of <see cref="RecordingService" />; one instance, so that the schedules and the
+    ///     export hear the searches the client starts.
     /// </summary>
+    [SingleInstance]
     public interface IRecordingService
     {
         /// <summary>Occurs when search started.</summary>
