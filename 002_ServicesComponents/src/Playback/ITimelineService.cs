@@ -17,11 +17,11 @@ namespace Services.Components.Playback
         /// </summary>
         event EventHandler<TickEventArgs> Tick;
 
-        /// <summary>Gets the position.</summary>
-        DateTime Position { get; }
+        /// <summary>Gets or sets the position; setting it moves the clock unless previewing.</summary>
+        DateTime Position { get; set; }
 
-        /// <summary>Gets the is previewing.</summary>
-        bool IsPreviewing { get; }
+        /// <summary>Gets or sets whether the timeline is previewing; ending a preview moves the clock there.</summary>
+        bool IsPreviewing { get; set; }
 
         /// <summary>Gets the recording clip.</summary>
         RecordingClip RecordingClip { get; }
