@@ -28,6 +28,8 @@ namespace Services.Components.NetworkAttachedStorage.Private
 
         public NasService(INasApiSelector nasApiSelector, INasUserService nasUserService)
         {
+            Parameter.RequiresNotNull(nasApiSelector, "nasApiSelector");
+            Parameter.RequiresNotNull(nasUserService, "nasUserService");
             this.nasApiSelector = nasApiSelector;
             this.nasUserService = nasUserService;
         }
