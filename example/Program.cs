@@ -13,6 +13,7 @@ namespace Example
 
     using Services.Components.Cameras;
     using Services.Components.LogInLogOut;
+    using Services.Components.RecordingExport;
 
     using Telvonex.Core.DependencyInjection;
     using Telvonex.Vapix;
@@ -20,8 +21,9 @@ namespace Example
 
     /// <summary>
     ///     The example: builds the client's container, makes the given name the current site,
-    ///     reads it back through a new container, and reads the example's embedded resource; then
-    ///     saves a simulated camera in that site, logs in with its password and prints the cameras.
+    ///     reads it back through a new container, reads the example's embedded resource and copies
+    ///     its file player; then saves a simulated camera in that site, logs in with its password and
+    ///     prints the cameras.
     /// </summary>
     internal static class Program
     {
@@ -53,6 +55,14 @@ namespace Example
                 {
                     Console.WriteLine("Embedded resource: {0}", reader.ReadLine());
                 }
+
+                var playerFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                Directory.CreateDirectory(playerFolder);
+                var playerExporter = container.Resolve<IFilePlayerExporter>();
+                playerExporter.CopyFilePlayerAsync(playerFolder).Wait();
+                Console.WriteLine("File player copied: {0}", File.ReadLines(Path.Combine(playerFolder, "TelvonexFilePlayer.exe")).First());
+                playerExporter.CleanupDestinationFolder(playerFolder);
+                Directory.Delete(playerFolder);
             }
 
             RunLogInWithoutNetwork();

@@ -23,6 +23,7 @@ namespace Tests.Core.IO
                 process.WaitForExit();
                 Assert.Contains("Current site read by a new container: 'Quay 4'", output);
                 Assert.Contains("Embedded resource: A resource embedded in the example program.", output);
+                Assert.Contains("File player copied: A placeholder for the file player that exports carry.", output);
                 Assert.Contains("Log-in with the camera's password: Ok", output);
                 Assert.Contains("Camera: Entrance at 127.0.0.1:8080 (ACCC8E000001), user admin", output);
             }
