@@ -12,6 +12,12 @@ namespace Telvonex.Vapix.Parameters
         public static class System
         {
             public const string SerialNumber = "Properties.System.SerialNumber";
+            public const string Architecture = "Properties.System.Architecture";
+        }
+
+        public static class EmbeddedDevelopment
+        {
+            public const string Version = "Properties.EmbeddedDevelopment.Version";
         }
 
         public static class Firmware

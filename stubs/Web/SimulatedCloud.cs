@@ -43,6 +43,14 @@ namespace Telvonex.Web
         /// <summary>The host name of each camera registered with the dynamic DNS, by serial number.</summary>
         internal Dictionary<string, string> DnsHostNames { get; private set; }
 
+        /// <summary>The data the account keeps in the remote storage, and its version (null before the first save).</summary>
+        internal string StoredData { get; set; }
+
+        internal long? StoredDataVersion { get; set; }
+
+        /// <summary>The token pair the device user service gave each camera, by serial number.</summary>
+        internal Dictionary<string, TokenCredentials> DeviceUsers { get; } = new Dictionary<string, TokenCredentials>();
+
         /// <summary>Gives the token pair the user signs in with.</summary>
         public TokenCredentials SignIn()
         {
