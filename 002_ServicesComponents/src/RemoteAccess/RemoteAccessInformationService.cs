@@ -4,6 +4,7 @@ namespace Services.Components.RemoteAccess
 
     using Telvonex.Core.Contracts;
 
+    using Services.Components.Cameras;
     using Services.Components.LogInLogOut;
 
     /// <summary>
@@ -13,6 +14,9 @@ namespace Services.Components.RemoteAccess
     {
         /// <summary>Tells whether the address is a remote access host name.</summary>
         bool IsRemote(string address);
+
+        /// <summary>Tells whether the camera is reached through remote access.</summary>
+        bool IsRemote(Camera camera);
     }
 
     /// <summary>
@@ -35,6 +39,12 @@ namespace Services.Components.RemoteAccess
         public bool IsRemote(string address)
         {
             return address != null && address.EndsWith("." + this.domainNameSetting.Value, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public bool IsRemote(Camera camera)
+        {
+            Parameter.RequiresNotNull(camera, "camera");
+            return this.IsRemote(camera.Address);
         }
     }
 }

@@ -71,7 +71,7 @@ namespace Services.Components.RemoteAccess.Private
                 // UnknownAcapCompatibility is accepted as up to date, so any other status outside
                 // these three leaves the site unmarked and the check runs again next time.
                 if (upgradeStatusAllAcaps.All(x => x == AcapUpgradeStatus.UpgradedSuccessfully ||
-                                                   x == AcapUpgradeStatus.NoUpgradeNeeded ||
+                                                   x == AcapUpgradeStatus.NoNeedToUpgrade ||
                                                    x == AcapUpgradeStatus.UnknownAcapCompatibility))
                 {
                     Log.Info("ACAPs are up to date");

@@ -6,6 +6,7 @@ using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
 using Telvonex.Vapix;
 using Telvonex.Vapix.Param;
+using Parameters = Telvonex.Vapix.Parameters;
 using JetBrains.Annotations;
 using Services.Components.Cameras;
 

@@ -68,7 +68,7 @@ namespace Services.Components.RemoteAccess.Acap.Private
                 switch (result)
                 {
                     case ApplicationControlResult.Success:
-                        return AcapStatus.Running;
+                        return AcapStatus.Stopped;
                     // Every result other than Success, including one meaning the app was already
                     // stopped, maps to NotRunning.
                     default:

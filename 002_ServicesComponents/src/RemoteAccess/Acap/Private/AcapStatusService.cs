@@ -68,7 +68,7 @@ namespace Services.Components.RemoteAccess.Acap.Private
             }
             else
             {
-                return await this.GetApplicationStatusForOlderEmbeddedVersionsAsync(camera.ToVapixDevice(), ct);
+                return await this.GetApplicationStatusForOlderEmbeddedVersionsAsync(CameraConvert.ToVapixDevice(camera), ct);
             }
         }
 
@@ -76,7 +76,7 @@ namespace Services.Components.RemoteAccess.Acap.Private
         {
             try
             {
-                IEnumerable<CameraApplicationV2> applications = await this.applicationClient.ListInstalledApplicationsV2Async(camera.ToVapixDevice(), ct);
+                IEnumerable<CameraApplicationV2> applications = await this.applicationClient.ListInstalledApplicationsV2Async(CameraConvert.ToVapixDevice(camera), ct);
                 // Matching is on the exact, case-sensitive name "RemoteAccess". When the name
                 // appears more than once, the first entry wins.
                 CameraApplicationV2 application = applications.FirstOrDefault(acap => acap.Name == "RemoteAccess");

@@ -47,7 +47,7 @@ namespace Services.Components.RemoteAccess.Acap.Private.Characteristics
         public async System.Threading.Tasks.Task<AcapCharacteristics> GetAcapCharacteristicsAsync(Camera camera, System.Threading.CancellationToken ct)
         {
             Parameter.RequiresNotNull(camera);
-            var resultParameters = await paramClient.GetParametersAsync(camera.ToVapixDevice(), vapixParameters, ct);
+            var resultParameters = await paramClient.GetParametersAsync(CameraConvert.ToVapixDevice(camera), vapixParameters, ct);
             return ParseParameterResult(resultParameters, camera);
         }
 
