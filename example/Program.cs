@@ -1,9 +1,11 @@
 namespace Example
 {
     using System;
+    using System.Collections.Generic;
     using System.Diagnostics;
     using System.IO;
     using System.Linq;
+    using System.Net;
     using System.Threading;
 
     using Autofac;
@@ -12,25 +14,37 @@ namespace Example
     using Core.Components.Settings;
 
     using Services.Components.Cameras;
+    using Services.Components.InternetAccess.OAuth;
     using Services.Components.LogInLogOut;
+    using Services.Components.RemoteAccess.Acap;
 
     using Telvonex.Core.DependencyInjection;
     using Telvonex.Vapix;
+    using Telvonex.Web;
+    using Telvonex.Web.WebService;
 
     /// <summary>
     ///     The example: builds the client's container, makes the given name the current site,
     ///     reads it back through a new container, and reads the example's embedded resource; then
-    ///     saves a simulated camera in that site, logs in with its password and prints the cameras.
+    ///     saves a simulated camera in that site, logs in with its password and prints the cameras;
+    ///     last it installs and upgrades the remote-access add-on on simulated cameras.
     /// </summary>
     internal static class Program
     {
         private const string LogInArgument = "--log-in";
+        private const string RemoteAccessArgument = "--remote-access";
 
         private static void Main(string[] args)
         {
             if (args.Contains(LogInArgument))
             {
                 LogIn();
+                return;
+            }
+
+            if (args.Contains(RemoteAccessArgument))
+            {
+                InstallRemoteAccess();
                 return;
             }
 
@@ -55,6 +69,42 @@ namespace Example
             }
 
             RunLogInWithoutNetwork();
+            InstallRemoteAccess();
+        }
+
+        /// <summary>
+        ///     Signs in to the cloud stand-in, installs the remote-access add-on (its package is this
+        ///     program's embedded resource) on a new simulated camera, which answers the one-time setup
+        ///     over TLS at its loopback address, and upgrades an older add-on on a second camera.
+        /// </summary>
+        private static void InstallRemoteAccess()
+        {
+            using (var container = CompositionRoot.Build())
+            {
+                var host = container.Resolve<ITelvonexWebServiceHostsService>().GetTelvonexWebServiceHosts().First();
+                container.Resolve<ITokenCredentialsService>().StoreCredentials(SimulatedCloud.Add(host).AddAccount("ann@example.com", "Ann", "Lee").SignIn());
+
+                var camera = AddArmCamera("127.0.0.12", "ACCC8E000012");
+                var result = container.Resolve<IAcapInstallService>().InstallConfigureAcapAsync(camera, CancellationToken.None).Result;
+                var status = container.Resolve<IAcapStatusService>().GetStatusAsync(camera, CancellationToken.None).Result;
+                Console.WriteLine("Remote access on a new camera: {0}, status {1}", result, status);
+
+                var older = AddArmCamera("127.0.0.13", "ACCC8E000013");
+                var simulated = SimulatedCameras.Find(CameraConvert.ToVapixDevice(older));
+                simulated.InstallApplication(SimulatedCamera.RemoteAccessApplication, "1.0");
+                simulated.RunApplication(SimulatedCamera.RemoteAccessApplication, true);
+                Console.WriteLine("Remote access 1.0 upgraded: {0}", container.Resolve<IAcapUpgradeService>().UpgradeAcapAsync(older, CancellationToken.None).Result);
+            }
+        }
+
+        private static Camera AddArmCamera(string address, string serialNumber)
+        {
+            SimulatedCameras.Add(address, 8080, serialNumber, "TQ-1", "camera-pw").SetParameters(new Dictionary<string, string>
+            {
+                { Telvonex.Vapix.Parameters.Properties.System.Architecture, "armv7hf" },
+                { Telvonex.Vapix.Parameters.Properties.EmbeddedDevelopment.Version, "2.10" }
+            });
+            return new Camera(CameraId.NewId(), serialNumber, address, 8080, serialNumber, new NetworkCredential("root", "camera-pw"), 0);
         }
 
         /// <summary>
