@@ -1,0 +1,49 @@
+namespace Tests.Services.RemoteAccess
+{
+    using System.Net;
+    using System.Threading;
+    using System.Threading.Tasks;
+
+    using Autofac;
+
+    using global::Services.Components.Cameras;
+    using global::Services.Components.RemoteAccess.Acap;
+
+    using Telvonex.Vapix;
+
+    using Xunit;
+
+    public class AcapStatusServiceTests
+    {
+        /// <summary>
+        ///     A started add-on waits for its setup; stopped and removed it is told so.
+        /// </summary>
+        [Fact]
+        public async Task TheStatusFollowsTheAddOnStartedStoppedAndRemoved()
+        {
+            var camera = AddOnCameras.Add("127.0.0.43", "ACCC8E000043");
+            var device = new VapixDevice(camera.Address, camera.Port, camera.Credentials);
+            using (var container = Container.BuildWithoutSettings())
+            {
+                var status = container.Resolve<IAcapStatusService>();
+                var startStop = container.Resolve<IAcapStartStopService>();
+                var uploadRemove = container.Resolve<IAcapUploadRemoveService>();
+                Assert.Equal(AcapStatus.NotInstalled, await status.GetStatusAsync(camera, CancellationToken.None));
+
+                SimulatedCameras.Find(device).InstallApplication(SimulatedCamera.RemoteAccessApplication, "2.1");
+                Assert.Equal(AcapStatus.Running, await startStop.StartAsync(device, CancellationToken.None));
+                Assert.Equal(AcapStatus.WaitingForCredentials, await status.GetStatusAsync(camera, CancellationToken.None));
+                Assert.True(await container.Resolve<IOnetimeSetupStatusService>().IsAcapWaitingToBeConfiguredAsync(camera, CancellationToken.None));
+                Assert.False(await container.Resolve<IAcapConfigurationCheckService>().IsAcapConfiguredAsync(camera, CancellationToken.None));
+
+                Assert.Equal(AcapStatus.Stopped, await startStop.StopAsync(device, CancellationToken.None));
+                Assert.Equal(AcapStatus.Stopped, await status.GetStatusAsync(camera, CancellationToken.None));
+                Assert.Equal(AcapStatus.NotRunning, await uploadRemove.RemoveAsync(device, CancellationToken.None));
+                Assert.Equal(AcapStatus.NotInstalled, await status.GetStatusAsync(camera, CancellationToken.None));
+
+                var absent = new Camera(CameraId.NewId(), "Gone", "127.0.0.43", 8081, "ACCC8E000044", new NetworkCredential("root", "pw"), 0);
+                Assert.Equal(AcapStatus.NoContact, await status.GetStatusAsync(absent, CancellationToken.None));
+            }
+        }
+    }
+}
