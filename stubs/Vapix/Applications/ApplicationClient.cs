@@ -1,5 +1,7 @@
-// Stand-in for the camera API's applications client (Telvonex.Vapix.Applications), over the simulated
-// cameras. A package is text: lines "APPNAME=<name>" and "APPVERSION=<version>".
+// Stand-in for the camera API's application (ACAP) client (Telvonex.Vapix.Applications), over the
+// simulated cameras' installed applications. A package is text: a line "APPNAME=<name>", then the
+// application's initial configuration XML (optional; its root's Version attribute is the
+// application's version).
 namespace Telvonex.Vapix.Applications
 {
     using System.Collections.Generic;
@@ -7,21 +9,9 @@ namespace Telvonex.Vapix.Applications
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
+    using System.Xml.Linq;
 
-    /// <summary>
-    ///     An application installed on a camera.
-    /// </summary>
-    public class CameraApplication
-    {
-        public CameraApplication(string name)
-        {
-            this.Name = name;
-        }
-
-        public string Name { get; private set; }
-    }
-
-    /// <summary>Result of starting, stopping or removing an application.</summary>
+    /// <summary>Result of starting or stopping an application.</summary>
     public enum ApplicationControlResult
     {
         Success,
@@ -35,6 +25,30 @@ namespace Telvonex.Vapix.Applications
     {
         Success,
         InvalidPackage
+    }
+
+    /// <summary>Why an application call failed.</summary>
+    public enum ApplicationErrorType
+    {
+        None,
+        NotFound,
+        WrongPassword
+    }
+
+    /// <summary>
+    ///     An installed application.
+    /// </summary>
+    public class CameraApplication
+    {
+        public CameraApplication(string name, bool isRunning)
+        {
+            this.Name = name;
+            this.IsRunning = isRunning;
+        }
+
+        public string Name { get; private set; }
+
+        public bool IsRunning { get; private set; }
     }
 
     /// <summary>The state of an application in the second listing.</summary>
@@ -66,76 +80,131 @@ namespace Telvonex.Vapix.Applications
     }
 
     /// <summary>
-    ///     Works with the applications installed on a camera.
+    ///     Result of an application configuration call.
+    /// </summary>
+    public class ApplicationResult
+    {
+        public ApplicationResult(ApplicationErrorType errorType, string errorMessage = null)
+        {
+            this.ErrorType = errorType;
+            this.ErrorMessage = errorMessage;
+        }
+
+        public bool IsSuccess
+        {
+            get { return this.ErrorType == ApplicationErrorType.None; }
+        }
+
+        public ApplicationErrorType ErrorType { get; private set; }
+
+        public string ErrorMessage { get; private set; }
+    }
+
+    /// <summary>
+    ///     Installs, starts, stops and configures a camera's applications.
     /// </summary>
     public interface IApplicationClient
     {
         /// <summary>Lists the installed applications.</summary>
         Task<IEnumerable<CameraApplication>> ListInstalledApplicationsAsync(VapixDevice device, CancellationToken ct = default(CancellationToken));
 
+        /// <summary>Installs the package.</summary>
+        Task<ApplicationUploadResult> UploadApplicationAsync(VapixDevice device, Stream package, CancellationToken ct);
+
+        /// <summary>Starts an installed application.</summary>
+        Task<ApplicationControlResult> StartApplicationAsync(VapixDevice device, string name, CancellationToken ct);
+
+        /// <summary>Stops a running application.</summary>
+        Task<ApplicationControlResult> StopApplicationAsync(VapixDevice device, string name, CancellationToken ct);
+
+        /// <summary>Gives an application's configuration.</summary>
+        Task<XDocument> GetApplicationConfigurationAsync(VapixDevice device, string name, CancellationToken ct);
+
+        /// <summary>Replaces an application's configuration; only an administrator may.</summary>
+        Task<ApplicationResult> SetApplicationConfigurationAsync(VapixDevice device, string name, XDocument configuration, CancellationToken ct);
+
         /// <summary>Lists the installed applications with their state and version.</summary>
-        Task<IEnumerable<CameraApplicationV2>> ListInstalledApplicationsV2Async(VapixDevice device, CancellationToken ct = default(CancellationToken));
+        Task<IEnumerable<CameraApplicationV2>> ListInstalledApplicationsV2Async(VapixDevice device, CancellationToken ct);
 
-        /// <summary>Installs the package, replacing an installed application of the same name.</summary>
-        Task<ApplicationUploadResult> UploadApplicationAsync(VapixDevice device, Stream package, CancellationToken ct = default(CancellationToken));
-
-        Task<ApplicationControlResult> StartApplicationAsync(VapixDevice device, string name, CancellationToken ct = default(CancellationToken));
-
-        Task<ApplicationControlResult> StopApplicationAsync(VapixDevice device, string name, CancellationToken ct = default(CancellationToken));
-
-        Task<ApplicationControlResult> RemoveApplicationAsync(VapixDevice device, string name, CancellationToken ct = default(CancellationToken));
+        /// <summary>Removes an installed application.</summary>
+        Task<ApplicationControlResult> RemoveApplicationAsync(VapixDevice device, string name, CancellationToken ct);
     }
 
     /// <summary>
-    ///     The applications client over the simulated cameras.
+    ///     The application client over the simulated cameras.
     /// </summary>
     public class ApplicationClient : IApplicationClient
     {
         public Task<IEnumerable<CameraApplication>> ListInstalledApplicationsAsync(VapixDevice device, CancellationToken ct = default(CancellationToken))
         {
-            return Task.Run(() => SimulatedCameras.Connect(device).GetApplicationNames().Select(name => new CameraApplication(name)).ToList().AsEnumerable(), ct);
+            return Task.Run(() => SimulatedCameras.Connect(device).GetApplications(), ct);
         }
 
-        public Task<IEnumerable<CameraApplicationV2>> ListInstalledApplicationsV2Async(VapixDevice device, CancellationToken ct = default(CancellationToken))
+        public Task<ApplicationUploadResult> UploadApplicationAsync(VapixDevice device, Stream package, CancellationToken ct)
         {
             return Task.Run(
                 () =>
                 {
                     var camera = SimulatedCameras.Connect(device);
-                    return camera.GetApplicationNames().Select(name => new CameraApplicationV2(name, camera.IsApplicationRunning(name) ? ApplicationStatus.Running : ApplicationStatus.Stopped, camera.GetApplicationVersion(name))).ToList().AsEnumerable();
-                },
-                ct);
-        }
-
-        public Task<ApplicationUploadResult> UploadApplicationAsync(VapixDevice device, Stream package, CancellationToken ct = default(CancellationToken))
-        {
-            return Task.Run(
-                () =>
-                {
-                    var camera = SimulatedCameras.Connect(device);
-                    var lines = new StreamReader(package).ReadToEnd().Split('\n').Select(line => line.Trim().Split(new[] { '=' }, 2)).Where(pair => pair.Length == 2).ToDictionary(pair => pair[0], pair => pair[1]);
-                    if (!lines.ContainsKey("APPNAME") || !lines.ContainsKey("APPVERSION"))
+                    var text = new StreamReader(package).ReadToEnd();
+                    var firstLine = text.Split('\n')[0].Trim();
+                    if (!firstLine.StartsWith("APPNAME=") || firstLine.Length == "APPNAME=".Length)
                     {
                         return ApplicationUploadResult.InvalidPackage;
                     }
 
-                    camera.InstallApplication(lines["APPNAME"], lines["APPVERSION"]);
+                    var configuration = text.Substring(text.IndexOf('\n') < 0 ? text.Length : text.IndexOf('\n')).Trim();
+                    camera.InstallApplication(firstLine.Substring("APPNAME=".Length), configuration.Length == 0 ? new XDocument(new XElement("Configuration")) : XDocument.Parse(configuration));
                     return ApplicationUploadResult.Success;
                 },
                 ct);
         }
 
-        public Task<ApplicationControlResult> StartApplicationAsync(VapixDevice device, string name, CancellationToken ct = default(CancellationToken))
+        public Task<ApplicationControlResult> StartApplicationAsync(VapixDevice device, string name, CancellationToken ct)
         {
             return Task.Run(() => SimulatedCameras.Connect(device).RunApplication(name, true), ct);
         }
 
-        public Task<ApplicationControlResult> StopApplicationAsync(VapixDevice device, string name, CancellationToken ct = default(CancellationToken))
+        public Task<ApplicationControlResult> StopApplicationAsync(VapixDevice device, string name, CancellationToken ct)
         {
             return Task.Run(() => SimulatedCameras.Connect(device).RunApplication(name, false), ct);
         }
 
-        public Task<ApplicationControlResult> RemoveApplicationAsync(VapixDevice device, string name, CancellationToken ct = default(CancellationToken))
+        public Task<XDocument> GetApplicationConfigurationAsync(VapixDevice device, string name, CancellationToken ct)
+        {
+            return Task.Run(() => SimulatedCameras.Connect(device).GetApplicationConfiguration(name), ct);
+        }
+
+        public Task<ApplicationResult> SetApplicationConfigurationAsync(VapixDevice device, string name, XDocument configuration, CancellationToken ct)
+        {
+            return Task.Run(
+                () =>
+                {
+                    var camera = SimulatedCameras.Connect(device);
+                    if (camera.Authenticate(device.Credentials).Group != Users.UserGroup.Admin)
+                    {
+                        return new ApplicationResult(ApplicationErrorType.WrongPassword, "Not an administrator");
+                    }
+
+                    return camera.SetApplicationConfiguration(name, configuration)
+                        ? new ApplicationResult(ApplicationErrorType.None)
+                        : new ApplicationResult(ApplicationErrorType.NotFound, "No application " + name);
+                },
+                ct);
+        }
+
+        public Task<IEnumerable<CameraApplicationV2>> ListInstalledApplicationsV2Async(VapixDevice device, CancellationToken ct)
+        {
+            return Task.Run(
+                () =>
+                {
+                    var camera = SimulatedCameras.Connect(device);
+                    return camera.GetApplications().Select(a => new CameraApplicationV2(a.Name, a.IsRunning ? ApplicationStatus.Running : ApplicationStatus.Stopped, camera.GetApplicationVersion(a.Name))).ToList().AsEnumerable();
+                },
+                ct);
+        }
+
+        public Task<ApplicationControlResult> RemoveApplicationAsync(VapixDevice device, string name, CancellationToken ct)
         {
             return Task.Run(() => SimulatedCameras.Connect(device).RemoveApplication(name), ct);
         }
