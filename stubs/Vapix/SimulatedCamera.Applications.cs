@@ -1,5 +1,6 @@
 // Stand-in state of a simulated camera (see SimulatedCameras.cs): its installed applications, each
-// running or not, with its configuration.
+// running or not, with its configuration (whose root's Version attribute is the application's
+// version); an application's own behaviour on the camera hooks in through the partial methods.
 namespace Telvonex.Vapix
 {
     using System.Collections.Generic;
@@ -40,6 +41,7 @@ namespace Telvonex.Vapix
             lock (this.syncRoot)
             {
                 this.applicationConfigurations[name] = configuration;
+                this.ApplicationInstalled(name);
             }
         }
 
@@ -54,7 +56,13 @@ namespace Telvonex.Vapix
 
                 if (run)
                 {
-                    return this.runningApplications.Add(name) ? ApplicationControlResult.Success : ApplicationControlResult.AlreadyRunning;
+                    if (!this.runningApplications.Add(name))
+                    {
+                        return ApplicationControlResult.AlreadyRunning;
+                    }
+
+                    this.ApplicationStarted(name);
+                    return ApplicationControlResult.Success;
                 }
 
                 return this.runningApplications.Remove(name) ? ApplicationControlResult.Success : ApplicationControlResult.NotRunning;
@@ -88,5 +96,50 @@ namespace Telvonex.Vapix
                 return true;
             }
         }
+
+        /// <summary>Installs the named application at the version, with an empty configuration.</summary>
+        public void InstallApplication(string name, string version)
+        {
+            this.InstallApplication(name, new XDocument(new XElement("Configuration", new XAttribute("Version", version))));
+        }
+
+        public string GetApplicationVersion(string name)
+        {
+            lock (this.syncRoot)
+            {
+                XDocument configuration;
+                return this.applicationConfigurations.TryGetValue(name, out configuration) ? (string)configuration.Root.Attribute("Version") : null;
+            }
+        }
+
+        public bool IsApplicationRunning(string name)
+        {
+            lock (this.syncRoot)
+            {
+                return this.runningApplications.Contains(name);
+            }
+        }
+
+        public ApplicationControlResult RemoveApplication(string name)
+        {
+            lock (this.syncRoot)
+            {
+                if (!this.applicationConfigurations.Remove(name))
+                {
+                    return ApplicationControlResult.NotFound;
+                }
+
+                this.runningApplications.Remove(name);
+                this.ApplicationRemoved(name);
+                return ApplicationControlResult.Success;
+            }
+        }
+
+        /// <summary>What an application does on the camera when installed, started and removed (see the SimulatedCamera partial of the application).</summary>
+        partial void ApplicationInstalled(string name);
+
+        partial void ApplicationStarted(string name);
+
+        partial void ApplicationRemoved(string name);
     }
 }

@@ -1,10 +1,12 @@
 // Stand-in for the camera API's application (ACAP) client (Telvonex.Vapix.Applications), over the
 // simulated cameras' installed applications. A package is text: a line "APPNAME=<name>", then the
-// application's initial configuration XML (optional).
+// application's initial configuration XML (optional; its root's Version attribute is the
+// application's version).
 namespace Telvonex.Vapix.Applications
 {
     using System.Collections.Generic;
     using System.IO;
+    using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
     using System.Xml.Linq;
@@ -47,6 +49,34 @@ namespace Telvonex.Vapix.Applications
         public string Name { get; private set; }
 
         public bool IsRunning { get; private set; }
+    }
+
+    /// <summary>The state of an application in the second listing.</summary>
+    public enum ApplicationStatus
+    {
+        NotInstalled,
+        Running,
+        Stopped,
+        Stopping
+    }
+
+    /// <summary>
+    ///     An installed application with its state and version, as newer cameras list them.
+    /// </summary>
+    public class CameraApplicationV2
+    {
+        public CameraApplicationV2(string name, ApplicationStatus status, string version)
+        {
+            this.Name = name;
+            this.Status = status;
+            this.Version = version;
+        }
+
+        public string Name { get; private set; }
+
+        public ApplicationStatus Status { get; private set; }
+
+        public string Version { get; private set; }
     }
 
     /// <summary>
@@ -92,6 +122,12 @@ namespace Telvonex.Vapix.Applications
 
         /// <summary>Replaces an application's configuration; only an administrator may.</summary>
         Task<ApplicationResult> SetApplicationConfigurationAsync(VapixDevice device, string name, XDocument configuration, CancellationToken ct);
+
+        /// <summary>Lists the installed applications with their state and version.</summary>
+        Task<IEnumerable<CameraApplicationV2>> ListInstalledApplicationsV2Async(VapixDevice device, CancellationToken ct);
+
+        /// <summary>Removes an installed application.</summary>
+        Task<ApplicationControlResult> RemoveApplicationAsync(VapixDevice device, string name, CancellationToken ct);
     }
 
     /// <summary>
@@ -155,6 +191,22 @@ namespace Telvonex.Vapix.Applications
                         : new ApplicationResult(ApplicationErrorType.NotFound, "No application " + name);
                 },
                 ct);
+        }
+
+        public Task<IEnumerable<CameraApplicationV2>> ListInstalledApplicationsV2Async(VapixDevice device, CancellationToken ct)
+        {
+            return Task.Run(
+                () =>
+                {
+                    var camera = SimulatedCameras.Connect(device);
+                    return camera.GetApplications().Select(a => new CameraApplicationV2(a.Name, a.IsRunning ? ApplicationStatus.Running : ApplicationStatus.Stopped, camera.GetApplicationVersion(a.Name))).ToList().AsEnumerable();
+                },
+                ct);
+        }
+
+        public Task<ApplicationControlResult> RemoveApplicationAsync(VapixDevice device, string name, CancellationToken ct)
+        {
+            return Task.Run(() => SimulatedCameras.Connect(device).RemoveApplication(name), ct);
         }
     }
 }
