@@ -13,5 +13,10 @@ namespace Telvonex.MediaStreaming
             : base(message, innerException)
         {
         }
+
+        public MediaException(string format, params object[] args)
+            : base(string.Format(System.Globalization.CultureInfo.InvariantCulture, format, args))
+        {
+        }
     }
 }

@@ -80,9 +80,8 @@ namespace Services.Components.Joystick.Private
             var panSpeed = CalcuclateJoystickMovement(joystickMoveEventArgs.X);
             var tiltSpeed = CalcuclateJoystickMovement(joystickMoveEventArgs.Y);
             var zoomSpeed = CalcuclateJoystickMovement(joystickMoveEventArgs.Z);
-            // Raises NullReferenceException if no camera has been set yet, since the waiter is
-            // only created in SetCamera.
-            movements.Add(new CameraMovement(panSpeed, tiltSpeed, zoomSpeed));
+            // Before any camera is set there is no waiter, and the move goes nowhere.
+            movements?.Add(new CameraMovement(panSpeed, tiltSpeed, zoomSpeed));
             Log.Debug("Added joystick movement in event. X: {0} Y: {1} Z: {2}", panSpeed, tiltSpeed, zoomSpeed);
         }
 
@@ -91,7 +90,7 @@ namespace Services.Components.Joystick.Private
             // Preset index equals the button index, so button 0 goes to preset index 0.
             if (e.ButtonIndex < PresetButtons)
             {
-                ptzPresetIndexCollection.Add(e.ButtonIndex);
+                ptzPresetIndexCollection?.Add(e.ButtonIndex);
                 Log.Debug("Added joystick button in event. ButtonIndex: {0}", e.ButtonIndex);
             }
 

@@ -1,6 +1,6 @@
 using System;
-using Axis.Core.Logging;
-using Axis.MediaStreaming;
+using Telvonex.Core.Logging;
+using Telvonex.MediaStreaming;
 
 namespace Services.Components.MediaStreaming.Private
 {
@@ -79,8 +79,8 @@ namespace Services.Components.MediaStreaming.Private
                     // A media-type frame describes every stream; it is rewritten to hold only the
                     // video media type so downstream filters do not expect audio that will never
                     // arrive.
-                    var mediaArray = AxisMediaTypeArray.Parse(mediaFrame.GetData());
-                    var mediaFrame2 = new MediaTypeFrame(new AxisMediaTypeArray(mediaArray.VideoMediaType));
+                    var mediaArray = TelvonexMediaTypeArray.Parse(mediaFrame.GetData());
+                    var mediaFrame2 = new MediaTypeFrame(new TelvonexMediaTypeArray(mediaArray.VideoMediaType));
                     output.Write(mediaFrame2);
                     break;
                 case MajorFormat.Audio:

@@ -1,5 +1,5 @@
 using System;
-using Axis.Core.Contracts;
+using Telvonex.Core.Contracts;
 
 namespace Services.Components.MediaStreaming.Private
 {

@@ -83,7 +83,7 @@ namespace Services.Components.MediaStreaming.Private
             {
                 // Only video frames count towards the rate, but every frame is still forwarded.
                 this.dataRateCalculator.Append(mediaFrame.StartTime, mediaFrame.GetData().Length);
-                this.updateDataRateAction(new DataRate(this.dataRateCalculator.CurrentDataRate));
+                this.updateDataRateAction?.Invoke(new DataRate(this.dataRateCalculator.CurrentDataRate));
             }
 
             this.output.Write(mediaFrame);

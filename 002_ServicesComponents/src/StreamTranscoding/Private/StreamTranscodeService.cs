@@ -87,7 +87,7 @@ namespace Services.Components.StreamTranscoding.Private
 
             IFilterThread filterThread = filterThreadProvider.CreateRecordingOutputThread(
                 mediaServerInformation, recordingId, startTime, stopTime, progressReportFilter,
-                "TranscodeFrames", 30, repeatRecording: true);
+                "TranscodeFrames", 30, discardAudio: true);
 
             IFilterChainRunner filterChainRunner = filterChainRunnerProvider(filterThread);
 

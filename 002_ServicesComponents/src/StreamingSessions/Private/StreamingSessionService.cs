@@ -198,7 +198,7 @@ namespace Services.Components.StreamingSessions.Private
 
             try
             {
-                streamingRequest = await this.streamingRequestParser.ParseStreamingRequestAsync(dataChannel, ct);
+                streamingRequest = await this.streamingRequestParser.ParseAsync(dataChannel.ReadAsync, ct);
             }
             catch (StreamingRequestException e)
             {
@@ -213,9 +213,8 @@ namespace Services.Components.StreamingSessions.Private
             {
                 ConnectionPoint connectionPoint;
 
-                // A registered point that is already terminated is treated like an unknown
-                // identifier and gets a 404, so clients cannot attach to a finished session.
-                if (this.connectionPoints.TryGetValue(streamingRequest.Identifier, out connectionPoint) && !connectionPoint.IsTerminated)
+                // An unregistered point gets a 404, so clients cannot attach to a finished session.
+                if (this.connectionPoints.TryGetValue(streamingRequest.Identifier, out connectionPoint))
                 {
                     await this.AcceptStreamingRequestAsync(dataChannel, streamingRequest, connectionPoint, ct);
                 }

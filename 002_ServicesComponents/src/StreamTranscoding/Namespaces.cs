@@ -1,0 +1,4 @@
+// Namespaces that files import and take nothing from.
+namespace Telvonex.Core.Exceptions
+{
+}
