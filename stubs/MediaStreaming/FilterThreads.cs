@@ -94,6 +94,10 @@ namespace Telvonex.MediaStreaming
                     {
                         done.SetCanceled();
                     }
+                    catch (ThreadAbortException)
+                    {
+                        // The program is ending; nobody waits for the stream any more.
+                    }
                     catch (Exception e)
                     {
                         done.SetException(e);

@@ -180,11 +180,11 @@ namespace Telvonex.MediaStreaming.RtspClient
             var query = this.configuration.SessionParameters.RtspUrl.Query.TrimStart('?').Split('&')
                 .Select(part => part.Split('=')).ToDictionary(pair => pair[0], pair => pair.Length > 1 ? pair[1] : string.Empty);
             var isLive = !query.ContainsKey("recordingid");
-            var frames = this.Connect(query, isLive);
 
             this.output.Start();
             try
             {
+                var frames = this.Connect(query, isLive);
                 var waitHandles = new[] { interrupted, ct.WaitHandle };
                 foreach (var frame in frames)
                 {
@@ -197,12 +197,11 @@ namespace Telvonex.MediaStreaming.RtspClient
                     this.output.Write(frame);
                 }
             }
-            catch (Exception)
+            catch (Exception e) when (!(e is ThreadAbortException))
             {
                 this.TryStop();
                 throw;
             }
-
             this.output.Stop();
             ct.ThrowIfCancellationRequested();
         }

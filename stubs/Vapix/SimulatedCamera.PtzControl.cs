@@ -43,10 +43,13 @@ namespace Telvonex.Vapix
         /// <summary>Gets the continuous zoom speed, -100 to 100 (a hundred zoom steps a second each).</summary>
         public int ZoomSpeed { get; private set; }
 
-        /// <summary>Saves where the head points as a preset, as the camera's set-preset does.</summary>
-        public void AddPtzPreset(string name)
+        /// <summary>Saves a preset position at the end of the preset list.</summary>
+        public void AddPtzPreset(string name, double presetPan, double presetTilt, double presetZoom)
         {
-            this.ChangePtz(false, () => this.ptzPresets.Add(Tuple.Create(name, this.pan, this.tilt, this.zoom)));
+            lock (this.syncRoot)
+            {
+                this.ptzPresets.Add(Tuple.Create(name, presetPan, presetTilt, presetZoom));
+            }
         }
 
         internal IList<string> GetPtzPresetNames()
