@@ -34,14 +34,11 @@ namespace Telvonex.MediaStreaming
         public ByteFilterThread(ThreadPriority priority, int bufferSize)
         {
             this.Priority = priority;
-            this.BufferSize = bufferSize;
         }
 
         public string ThreadName { get; set; }
 
         public ThreadPriority Priority { get; private set; }
-
-        public int BufferSize { get; private set; }
 
         internal HttpRtspClient Client { get; set; }
 

@@ -127,10 +127,7 @@ namespace Telvonex.MediaStreaming
         public MediaTypeFrame(TelvonexMediaTypeArray mediaTypes)
             : base(MajorFormat.MediaType, DateTime.MinValue, true, mediaTypes.ToByteArray())
         {
-            this.MediaTypes = mediaTypes;
         }
-
-        public TelvonexMediaTypeArray MediaTypes { get; private set; }
     }
 
     /// <summary>
@@ -154,10 +151,7 @@ namespace Telvonex.MediaStreaming
         public VideoInfoFrame(VideoInfo videoInfo, DateTime startTime)
             : base(MajorFormat.VideoInfo, startTime, true, videoInfo.TransformationMatrix.Elements.SelectMany(BitConverter.GetBytes).ToArray())
         {
-            this.VideoInfo = videoInfo;
         }
-
-        public VideoInfo VideoInfo { get; private set; }
     }
 
     /// <summary>

@@ -50,7 +50,8 @@ namespace Telvonex.MediaStreaming.RtspClient.HttpConnection
     using System.Net;
 
     /// <summary>
-    ///     The HTTP connection the RTSP session is tunnelled through.
+    ///     The HTTP connection the RTSP session is tunnelled through (the simulated cameras answer
+    ///     at once, so the timeouts are not waited for).
     /// </summary>
     public class HttpConnectionConfiguration
     {
@@ -58,20 +59,11 @@ namespace Telvonex.MediaStreaming.RtspClient.HttpConnection
         {
             this.Uri = uri;
             this.Credentials = credentials;
-            this.ConnectTimeout = connectTimeout;
-            this.KeepConnectionTimeout = keepConnectionTimeout;
-            this.UserAgent = userAgent;
         }
 
         public Uri Uri { get; private set; }
 
         public NetworkCredential Credentials { get; private set; }
-
-        public TimeSpan ConnectTimeout { get; private set; }
-
-        public TimeSpan KeepConnectionTimeout { get; private set; }
-
-        public string UserAgent { get; private set; }
     }
 }
 
@@ -95,13 +87,10 @@ namespace Telvonex.MediaStreaming.RtspClient
         public RtspClientSessionParameters(Uri rtspUrl, string userAgent, string rangeHeader = null)
         {
             this.RtspUrl = rtspUrl;
-            this.UserAgent = userAgent;
             this.RangeHeader = rangeHeader;
         }
 
         public Uri RtspUrl { get; private set; }
-
-        public string UserAgent { get; private set; }
 
         public string RangeHeader { get; private set; }
     }
@@ -111,18 +100,17 @@ namespace Telvonex.MediaStreaming.RtspClient
     /// </summary>
     public class ClockDriftSettings
     {
-        public static readonly ClockDriftSettings Inactive = new ClockDriftSettings(false);
+        public static readonly ClockDriftSettings Inactive = new ClockDriftSettings();
 
-        private ClockDriftSettings(bool isActive)
+        private ClockDriftSettings()
         {
-            this.IsActive = isActive;
         }
-
-        public bool IsActive { get; private set; }
     }
 
     /// <summary>
-    ///     All a client needs; the frame rate is the one used when the server tells none.
+    ///     All a client needs; the frame rate is the one used when the server tells none. The
+    ///     simulated cameras send their clock, have no RTP sequence and no drift, so the stream
+    ///     start time, the sequence gap and the drift settings change nothing here.
     /// </summary>
     public class HttpRtspClientConfiguration
     {
@@ -130,22 +118,12 @@ namespace Telvonex.MediaStreaming.RtspClient
         {
             this.SessionParameters = sessionParameters;
             this.HttpConnectionConfiguration = httpConnectionConfiguration;
-            this.ClockDriftSettings = clockDriftSettings;
-            this.MaxRtpSequenceNumberGap = maxRtpSequenceNumberGap;
-            this.StreamStartTime = streamStartTime;
             this.DefaultFrameRate = defaultFrameRate;
         }
 
         public RtspClientSessionParameters SessionParameters { get; private set; }
 
         public HttpConnectionConfiguration HttpConnectionConfiguration { get; private set; }
-
-        public ClockDriftSettings ClockDriftSettings { get; private set; }
-
-        public int MaxRtpSequenceNumberGap { get; private set; }
-
-        /// <summary>Gets the time of the first frame when the server sends no clock; the simulated cameras always send theirs.</summary>
-        public DateTime? StreamStartTime { get; private set; }
 
         public double DefaultFrameRate { get; private set; }
     }
