@@ -41,7 +41,25 @@ namespace Telvonex.Web.Cryptography
             return Create(this.distinguishedNameProvider.GetDistinguishedName());
         }
 
+        /// <summary>
+        ///     Mono.Security writes a key value whose first byte is zero with that byte kept (not the
+        ///     minimal DER), which Mono's TLS (BoringSSL) refuses: the certificate then comes without
+        ///     its private key (about one key in seventy) and fails the TLS handshake, so such a key
+        ///     is made again.
+        /// </summary>
         internal static X509Certificate2 Create(string distinguishedName)
+        {
+            X509Certificate2 certificate;
+            do
+            {
+                certificate = CreateOnce(distinguishedName);
+            }
+            while (!certificate.HasPrivateKey);
+
+            return certificate;
+        }
+
+        private static X509Certificate2 CreateOnce(string distinguishedName)
         {
             using (var key = new RSACryptoServiceProvider(2048))
             {
