@@ -43,7 +43,10 @@ namespace Telvonex.Vapix
         /// <summary>Gets the continuous zoom speed, -100 to 100 (a hundred zoom steps a second each).</summary>
         public int ZoomSpeed { get; private set; }
 
-        /// <summary>Saves a preset position at the end of the preset list.</summary>
+        /// <summary>
+        ///     Saves a preset position at the end of the preset list; the camera reports the list
+        ///     last-added first, and goes to a preset by its index in the list.
+        /// </summary>
         public void AddPtzPreset(string name, double presetPan, double presetTilt, double presetZoom)
         {
             lock (this.syncRoot)
@@ -54,7 +57,7 @@ namespace Telvonex.Vapix
 
         internal IList<string> GetPtzPresetNames()
         {
-            return this.ReadPtz(() => this.ptzPresets.Select(p => p.Item1).ToList());
+            return this.ReadPtz(() => this.ptzPresets.Select(p => p.Item1).Reverse().ToList());
         }
 
         /// <summary>Turns so that the point of the image becomes its center.</summary>

@@ -15,7 +15,7 @@ namespace Services.Components.Sites
     [SingleInstance]
     public interface ISiteService
     {
-        /// <summary>Gets the sites as last read.</summary>
+        /// <summary>Gets the sites as the settings hold them now.</summary>
         IEnumerable<Site> Sites { get; }
 
         /// <summary>Gets or sets the current site; null when none is chosen.</summary>
@@ -42,8 +42,6 @@ namespace Services.Components.Sites
 
         #endregion
 
-        private List<Site> sites;
-
         public SiteService(ISiteListSettingService siteListSettingService)
         {
             Parameter.RequiresNotNull(siteListSettingService, "siteListSettingService");
@@ -53,7 +51,7 @@ namespace Services.Components.Sites
 
         public IEnumerable<Site> Sites
         {
-            get { return this.sites; }
+            get { return this.siteListSettingService.Sites; }
         }
 
         public Site CurrentSite
@@ -78,14 +76,14 @@ namespace Services.Components.Sites
 
         public void RefreshSites()
         {
-            this.sites = this.siteListSettingService.Sites.ToList();
-            Log.Info("Sites: {0}", this.sites.Count);
+            Log.Info("Sites: {0}", this.Sites.Count());
         }
 
         public string SuggestNewSiteName(string name)
         {
+            var sites = this.Sites.ToList();
             var suggestion = name;
-            for (var number = 2; this.sites.Any(s => string.Equals(s.Name, suggestion, StringComparison.CurrentCultureIgnoreCase)); number++)
+            for (var number = 2; sites.Any(s => string.Equals(s.Name, suggestion, StringComparison.CurrentCultureIgnoreCase)); number++)
             {
                 suggestion = string.Format(CultureInfo.CurrentCulture, "{0} ({1})", name, number);
             }

@@ -80,8 +80,8 @@ namespace Tests.Core.Discovery
         }
 
         /// <summary>
-        ///     A camera answering multicast DNS queries on 10.77.0.1, the way cameras answer the
-        ///     search: one PTR answer, then SRV (port 80), TXT (serial) and two A records.
+        ///     A camera answering multicast DNS PTR questions for _telvonex-video._tcp.local on 10.77.0.1,
+        ///     the way cameras answer the search: one PTR answer, then SRV (port 80), TXT (serial) and two A records.
         /// </summary>
         internal sealed class MdnsResponder : IDisposable
         {
@@ -95,11 +95,12 @@ namespace Tests.Core.Discovery
                 Task.Run(() =>
                 {
                     var reply = Reply("macaddress=00408cab12cd");
+                    var question = Name("_telvonex-video._tcp.local").Concat(new byte[] { 0, 0x0c }).ToArray();
                     while (true)
                     {
                         var sender = new IPEndPoint(IPAddress.Any, 0);
                         var query = this.socket.Receive(ref sender);
-                        if (query.Length > 12 && query[2] == 0)
+                        if (query.Length > 12 && query[2] == 0 && query.Skip(12).Take(question.Length).SequenceEqual(question))
                         {
                             this.socket.Send(reply, reply.Length, sender);
                         }

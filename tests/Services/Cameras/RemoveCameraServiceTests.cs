@@ -46,7 +46,7 @@ namespace Tests.Services.Cameras
         }
 
         [Fact]
-        public void ACameraIsRemovedWithItsRecordingsStoppedOrAloneWithoutAShare()
+        public void ACameraIsRemovedWithItsRecordingsStoppedOrAloneWithoutAShareOrContact()
         {
             var simulated = TestCameras.AddFactoryCamera(8942, "ACCC42");
             var camera = new Camera(CameraId.NewId(), "Pier", "127.0.0.1", 8942, "ACCC42", Root, 0);
@@ -64,6 +64,8 @@ namespace Tests.Services.Cameras
 
                 Assert.False(remove.RemoveCameraAsync(camera, new RemoveCameraOptions(true, true, new CameraNasInfo("ACCC42", true)), CancellationToken.None).Result);
                 Assert.Single(container.Resolve<ICameraService>().Cameras);
+                var unreachable = new Camera(CameraId.NewId(), "Gone", "127.0.0.1", 8943, "ACCC43", Root, 0);
+                Assert.False(remove.RemoveCameraAsync(unreachable, new RemoveCameraOptions(false, true, new CameraNasInfo("ACCC43", true)), CancellationToken.None).Result);
                 Assert.True(remove.RemoveCameraAsync(camera, new RemoveCameraOptions(true, false, null), CancellationToken.None).Result);
 
                 Assert.Empty(container.Resolve<ICameraService>().Cameras);

@@ -16,15 +16,20 @@ namespace Tests.Services.Diagnostics
     public class DiagnosticsTests
     {
         [Fact]
-        public void WithoutSystemCpuTimesTheUsageHasNoResultAndKeepsTheHistory()
+        public void TheCpuUsageIsReadAfterBusyWork()
         {
-            // Mono has no kernel32 GetSystemTimes, so the helper gives no system reading.
             using (var container = Container.Build())
             {
-                var history = new CpuUsageCallHistory(new SystemTimingInfo(TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero), null, DateTime.UtcNow);
-                var info = container.Resolve<ICpuUsage>().GetCpuUsage(history);
-                Assert.Null(info.Result);
-                Assert.Same(history, info.CallHistory);
+                var usage = container.Resolve<ICpuUsage>();
+                var history = usage.GetCpuUsage(null).CallHistory;
+                var watch = Stopwatch.StartNew();
+                while (watch.ElapsedMilliseconds < 500)
+                {
+                }
+
+                var result = usage.GetCpuUsage(history).Result;
+                Assert.InRange(result.TotalLoad, 0, 100);
+                Assert.InRange(result.ProcessLoad, 0, 100);
             }
         }
 

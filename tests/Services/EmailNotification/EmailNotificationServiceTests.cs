@@ -17,7 +17,6 @@ namespace Tests.Services.EmailNotification
     using global::Services.Components.InstallCameras;
 
     using Telvonex.Vapix;
-    using Telvonex.Vapix.ActionRules.Actions.V1;
     using Telvonex.Vapix.ActionRules.Actions.V2;
 
     using Xunit;
@@ -64,11 +63,10 @@ namespace Tests.Services.EmailNotification
             }
         }
 
-        /// <summary>An installed camera that mails and records without time limit, and one that cannot mail.</summary>
+        /// <summary>An installed camera that mails and records, and one that cannot mail.</summary>
         private static IList<Camera> AddCameras(IContainer container, int port)
         {
             var mailing = TestCameras.AddFactoryCamera(port, "ACCEA" + port);
-            mailing.ActionTemplateIds.Remove(RecordToLocalStorage.TemplateId);
             mailing.SetParameters(new Dictionary<string, string> { { "Properties.Tampering.Tampering", "yes" } });
             var silent = TestCameras.AddFactoryCamera(port + 1, "ACCEB" + port);
             silent.ActionTemplateIds.Remove(SendImagesFixed.TemplateId);

@@ -43,7 +43,7 @@ namespace Tests.Services.MechanicalPtz
                 await service.ContinuousZoomAsync(device, 0, CancellationToken.None);
                 Assert.True(camera.Pan > -15 && camera.Tilt < 11.25 && camera.Zoom < 5000);
 
-                Assert.Equal(new[] { "Window", "Door" }, await service.GetPresetNamesAsync(device));
+                Assert.Equal(new[] { "Door", "Window" }, await service.GetPresetNamesAsync(device));
                 await service.GotoPresetAsync(device, "Window");
                 Assert.Equal(new[] { 90, -30, 2000.0 }, new[] { camera.Pan, camera.Tilt, camera.Zoom });
                 await service.GotoPresetAsync(device, 0, CancellationToken.None);

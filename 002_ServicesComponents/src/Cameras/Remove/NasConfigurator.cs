@@ -19,15 +19,12 @@ namespace Services.Components.Cameras.Remove {
 
         #region IRemoveCameraOperation Members
 
-        public Task<bool> RemoveAsync(Camera cameraToRemove, CancellationToken ct) {
+        public async Task<bool> RemoveAsync(Camera cameraToRemove, CancellationToken ct) {
             Log.Info("Removing camera {0} from site and re-configuring connected NAS.", cameraToRemove);
             string message;
 
             try {
-                // Only exceptions thrown while the call runs synchronously are caught here. If the
-                // inner operation faults its returned task, that fault passes through to the
-                // caller.
-                return this.removeCameraOperation.RemoveAsync(cameraToRemove, ct);
+                return await this.removeCameraOperation.RemoveAsync(cameraToRemove, ct);
             }
             catch (WebException e) {
                 Log.Warn("Failed to contact NAS. {0}", e);
@@ -42,7 +39,7 @@ namespace Services.Components.Cameras.Remove {
                 Log.Warn("Network share was not found. {0}", e);
             }
             // Reached only when one of the catches ran.
-            return Task.FromResult(false);
+            return false;
         }
 
         #endregion

@@ -176,15 +176,24 @@ namespace Services.Components.EmailNotification.Private
                     if (rules.Any())
                     {
                         // Only the first matching recording rule is used. Its storage id is taken
-                        // only when its action records to local storage without limit; any other
+                        // when its action records to local storage, limited or not; any other
                         // action type reports failure for the camera.
-                        var action = rules.First().Action as RecordToLocalStorageUnlimited;
-                        if (action == null)
+                        var action = rules.First().Action;
+                        string storageId;
+                        if (action is Telvonex.Vapix.ActionRules.Actions.V1.RecordToLocalStorage)
+                        {
+                            storageId = ((Telvonex.Vapix.ActionRules.Actions.V1.RecordToLocalStorage)action).StorageId;
+                        }
+                        else if (action is RecordToLocalStorageUnlimited)
+                        {
+                            storageId = ((RecordToLocalStorageUnlimited)action).StorageId;
+                        }
+                        else
                         {
                             return new EmailNotificationResult(camera.Name, false);
                         }
 
-                        await storageDisruptionRuleService.UpdateStorageDisruptionRuleAsync(action.StorageId, device, NotificationDataConverter.GetRecipientData(configuration), isEnabled, ct);
+                        await storageDisruptionRuleService.UpdateStorageDisruptionRuleAsync(storageId, device, NotificationDataConverter.GetRecipientData(configuration), isEnabled, ct);
                     }
                 }
 

@@ -1,6 +1,7 @@
 namespace Services.Components.RemoteAccess.Acap.Private
 {
     using System;
+    using System.Collections.Generic;
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
@@ -32,7 +33,17 @@ namespace Services.Components.RemoteAccess.Acap.Private
         {
             Parameter.RequiresNotNull(camera, nameof(camera));
 
-            var applications = await this.applicationClient.ListInstalledApplicationsV2Async(CameraConvert.ToVapixDevice(camera), ct);
+            IEnumerable<CameraApplicationV2> applications;
+            try
+            {
+                applications = await this.applicationClient.ListInstalledApplicationsV2Async(CameraConvert.ToVapixDevice(camera), ct);
+            }
+            catch (VapixException ex)
+            {
+                Log.Warn("Error listing the applications of {0}. {1}", camera, ex);
+                throw new RemoteAccessUpgradeException("Failed to get Remote Access ACAP version for camera " + camera, ex);
+            }
+
             var application = applications.FirstOrDefault(acap => acap.Name == "RemoteAccess");
             Version version;
             if (application == null || !Version.TryParse(application.Version, out version))
