@@ -175,9 +175,9 @@ namespace Telvonex.Themes.ThemeImage
             {
                 Log.Warn("Error while decoding icon: {0}", uri);
 
-                // Failures are logged and rethrown, so one bad image stops BuildCache before
-                // CacheBuilt is raised.
-                throw;
+                // A missing or unreadable file is logged and skipped, so BuildCache still
+                // completes and raises CacheBuilt.
+                return null;
             }
             catch (UriFormatException)
             {
