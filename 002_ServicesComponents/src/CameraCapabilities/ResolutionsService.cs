@@ -81,10 +81,13 @@ namespace Services.Components.CameraCapabilities
             var deviceExclusions = exclusions
                 .Select(device => GetDeviceKey(new VapixDevice(device.Address, device.Port, device.Credentials)));
 
-            // Keys are read and copied outside the lock, so a concurrent add or remove can throw
-            // here or be missed by this pass.
-            var cachedResolutionsKeysNotExcluded = cachedResolutions.Keys
-                .Where(key => !deviceExclusions.Contains(key)).ToList();
+            // Keys are copied under the lock, so an entry added after the copy is kept by this pass.
+            List<string> cachedResolutionsKeysNotExcluded;
+            lock (resolutionLock)
+            {
+                cachedResolutionsKeysNotExcluded = cachedResolutions.Keys
+                    .Where(key => !deviceExclusions.Contains(key)).ToList();
+            }
 
             foreach (var key in cachedResolutionsKeysNotExcluded)
             {
