@@ -70,13 +70,18 @@ namespace Services.Components.CameraDiscovery.InternetCameras
             }
 
             // Skips the site list sync and only refreshes the store against the local sites.
-            await UpdateAsync(syncSites: false);
-
-            lock (this.syncLock)
+            try
             {
-                // This line is not in a finally block, so an exception that escapes UpdateAsync
-                // leaves IsDownloading set to true.
-                this.internetSiteStore.IsDownloading = false;
+                await UpdateAsync(syncSites: false);
+            }
+            finally
+            {
+                lock (this.syncLock)
+                {
+                    // This line is in a finally block, so IsDownloading is reset even when an
+                    // exception escapes UpdateAsync.
+                    this.internetSiteStore.IsDownloading = false;
+                }
             }
         }
         
@@ -92,13 +97,18 @@ namespace Services.Components.CameraDiscovery.InternetCameras
             }
             Log.Info("Start updating internet cameras");
             
-            await UpdateAsync(syncSites: true);
-
-            Log.Info("Finished updating internet cameras");
-
-            lock (this.syncLock)
+            try
             {
-                this.internetSiteStore.IsDownloading = false;
+                await UpdateAsync(syncSites: true);
+
+                Log.Info("Finished updating internet cameras");
+            }
+            finally
+            {
+                lock (this.syncLock)
+                {
+                    this.internetSiteStore.IsDownloading = false;
+                }
             }
         }
 
