@@ -35,6 +35,8 @@ namespace Services.Components.CameraDiscovery.InternetCameras
             {
                 storedInternetSites.Clear();
             }
+
+            RaiseEvent(IsCollectionChanged);
         }
 
         public IEnumerable<StoredInternetSite> GetSites()
