@@ -122,8 +122,16 @@ namespace Services.Components.EmailNotification.Private
             // A camera that lacks the e-mail action template is reported as failed without
             // contacting the mail server, so a false result does not always mean the SMTP settings
             // are wrong.
-            if (!await this.IsEmailSupportedAsync(device, ct))
+            try
             {
+                if (!await this.IsEmailSupportedAsync(device, ct))
+                {
+                    return new EmailNotificationResult(camera.Name, false);
+                }
+            }
+            catch (VapixException ex)
+            {
+                Log.Warn("email notification test failed for {0} : {1}", camera.Address, ex);
                 return new EmailNotificationResult(camera.Name, false);
             }
 
