@@ -261,10 +261,15 @@ namespace Services.Components.FileSystem
                 var byteBuffer = new byte[info.Length < maxLength ? info.Length : maxLength];
                 using (var fileStream = OpenFile(fileName, FileMode.Open))
                 {
-                    await ReadAsync(fileStream, byteBuffer);
-                    // The whole buffer is decoded as UTF-8, independent of how many bytes the read
-                    // reported.
-                    return System.Text.Encoding.UTF8.GetString(byteBuffer);
+                    int total = await ReadAsync(fileStream, byteBuffer);
+                    int read;
+                    while (total < byteBuffer.Length && (read = await Task<int>.Factory.FromAsync(
+                        fileStream.BeginRead, fileStream.EndRead, byteBuffer, total, byteBuffer.Length - total, null)) > 0)
+                    {
+                        total += read;
+                    }
+                    // Only the bytes actually read are decoded as UTF-8.
+                    return System.Text.Encoding.UTF8.GetString(byteBuffer, 0, total);
                 }
             }
             catch(SecurityException secEx)
