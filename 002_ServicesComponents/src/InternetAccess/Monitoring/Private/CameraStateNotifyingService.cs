@@ -43,6 +43,7 @@ namespace Services.Components.InternetAccess.Monitoring.Private
         private readonly TimeSpan offsetDelay = TimeSpan.FromSeconds(1);
 
         private bool isMonitoring;
+        private bool hasPendingSave;
         private CancellationTokenSource notifyMonitorTokenSource;
 
         public CameraStateNotifyingService(IInternetCameraStatusService statusService, ITimeoutService timeoutService, Func<Camera, ICameraParametersMonitor> cameraParameterMonitorProvider, IInternetSiteSyncService internetSiteSyncService, IDynamicDnsService dynamicDnsService, ITokenCredentialsService tokenCredentialsService, ICameraParametersParser cameraParametersParser, ITimeSource timeSource)
@@ -217,10 +218,12 @@ namespace Services.Components.InternetAccess.Monitoring.Private
                 }
             }
 
-            // Settings are saved only when at least one camera was verified and none is still
-            // verifying in this pass. Otherwise the save waits for a later pass.
-            if (internetAccessPropertiesShouldSave && !hasStalled)
+            // Settings are saved only when at least one camera was verified since the last save
+            // and none is still verifying in this pass. Otherwise the save waits for a later pass.
+            hasPendingSave |= internetAccessPropertiesShouldSave;
+            if (hasPendingSave && !hasStalled)
             {
+                hasPendingSave = false;
                 // No token is passed, so closing the service does not cut short a save that has
                 // begun.
                 await internetSiteSyncService.SynchronizeAsync(false, CancellationToken.None);
