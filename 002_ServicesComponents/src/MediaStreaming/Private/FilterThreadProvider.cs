@@ -31,7 +31,7 @@ namespace Services.Components.MediaStreaming.Private {
 		// Queue length for audio/video interleaver is set excessive high as we momentarily can get queues of over 16K items.
 		// The issue is related to older Telvonex cameras with poor A/V synchronism. Since interleaver queue memory usage is
 		// small and has no influence on a memory watchlog it's fine to keep the length high.
-		private const int VideoAudioInterleaverMaxQueueLength = 500;
+		private const int VideoAudioInterleaverMaxQueueLength = 32 * 1024;
 
 		private readonly Core.Components.Settings.IProductNameSetting productName;
 		private readonly IMediaStreamingConfigurationSetting mediaStreamingConfigurationSetting;
