@@ -304,7 +304,7 @@ namespace Services.Components.MotionDetection.Vmd2.Private
             {
                 Log.Warn("Invalid password - trying with root {0}:{1}", device.Address, device.Port);
                 var rootCredentialsDevice = new VapixDevice(device.Address, device.Port,
-                    new NetworkCredential(DefaultCredentials.TelvonexUserName, device.Credentials.Password), VapixSecurityMode.Http, null);
+                    new NetworkCredential(DefaultCredentials.TelvonexUserName, device.Credentials.Password), device.SecurityMode, null);
                 return
                        await
                        this.applicationClient.SetApplicationConfigurationAsync(rootCredentialsDevice, ApplicationName, newConfig, ct);
