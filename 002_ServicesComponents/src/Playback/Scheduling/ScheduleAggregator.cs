@@ -55,8 +55,8 @@ namespace Services.Components.Playback.Scheduling
         }
 
         /// <summary>
-        /// Drops earlier schedules but keeps adding camera ids, so AllCameraIds keeps every camera
-        /// ever searched, duplicates included.
+        /// Drops earlier schedules and camera ids, so AllCameraIds holds only the cameras of the
+        /// current search.
         /// </summary>
         public void AddSearchTasks(IDictionary<CameraId, Task<RecordingSearchResult>> searchTasks, DateTimeInterval searchInterval)
         {
@@ -66,6 +66,7 @@ namespace Services.Components.Playback.Scheduling
                 cameraSchedules.Clear();
 
                 Log.Debug("Add search tasks to schedule");
+                cameraIds.Clear();
                 cameraIds.AddRange(searchTasks.Keys);
             }
             Log.Info("Recording search tasks added for scheduling.");
