@@ -327,7 +327,7 @@ namespace Services.Components.RecordConfiguration
             {
                 await this.EnableLowActionRulesAsync(device, existingNonLowActionRules, existingLowActionRules, ct);
             }
-            else
+            else if (actionRules.Any())
             {
                 await this.CreateDisabledLowActionRulesAsync(device, actionRules, ct);
             }
