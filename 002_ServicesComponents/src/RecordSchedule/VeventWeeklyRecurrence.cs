@@ -1,6 +1,7 @@
 namespace Services.Components.RecordSchedule
 {
     using System;
+    using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
     using Telvonex.Core.Contracts;
@@ -24,10 +25,13 @@ namespace Services.Components.RecordSchedule
 
         public bool Equals(VeventWeeklyRecurrence other)
         {
-            // True when every day of this instance appears in the other, so a subset counts as
-            // equal and the check is not symmetric; duplicate days make Count exceed the distinct
-            // intersection, so equality fails.
-            return this.Days.ToList().Intersect(other.Days).Count() == this.Days.Count;
+            // True when both instances contain the same set of days, ignoring order and duplicates.
+            if (ReferenceEquals(other, null))
+            {
+                return false;
+            }
+
+            return new HashSet<DayOfWeek>(this.Days).SetEquals(other.Days);
         }
     }
 }
