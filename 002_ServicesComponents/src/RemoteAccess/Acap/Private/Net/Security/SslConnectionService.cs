@@ -77,7 +77,7 @@ namespace Services.Components.RemoteAccess.Acap.Private.Net.Security
 
             try
             {
-                await sslStream.AuthenticateAsClientAsync(CertificateName, certificateCollection, SslProtocols.Tls, false);
+                await sslStream.AuthenticateAsClientAsync(CertificateName, certificateCollection, SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12, false);
             }
             catch (ArgumentException exception)
             {
