@@ -14,8 +14,8 @@ namespace Services.Components.RemoteAccess
         [XmlElement("LatestAccVersionRemoteAccessUpgraded")]
         public string SerializedLatestAcapUpgradeVersion
         {
-            // Throws if no version has been set, because ToString is called on a null Version.
-            get => this.LatestAccVersionRemoteAccessUpgraded.ToString();
+            // Returns null if no version has been set, so the element is omitted.
+            get => this.LatestAccVersionRemoteAccessUpgraded?.ToString();
             // new Version needs two to four numeric parts, so a stored value such as "5" or an
             // empty element throws while loading.
             set => this.LatestAccVersionRemoteAccessUpgraded = new Version(value);
@@ -23,7 +23,7 @@ namespace Services.Components.RemoteAccess
 
         public override string ToString()
         {
-            return string.Format(CultureInfo.InvariantCulture, "LatestAccVersionRemoteAccessUpgraded: {0}", this.LatestAccVersionRemoteAccessUpgraded.ToString(2));
+            return string.Format(CultureInfo.InvariantCulture, "LatestAccVersionRemoteAccessUpgraded: {0}", this.LatestAccVersionRemoteAccessUpgraded?.ToString(2));
         }
     }
 }
