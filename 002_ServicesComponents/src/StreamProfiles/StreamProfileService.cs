@@ -462,9 +462,9 @@ namespace Services.Components.StreamProfiles
             }
 
             AspectRatio aspectRatio = ParseAspectRatio(parameters, camera.VideoSourceIndex);
-            // The best resolution is chosen from the full unfiltered list, matched against the
+            // The best resolution is chosen from the filtered high resolution list, matched against the
             // profile's requested resolution and the view's aspect ratio.
-            Resolution bestResolution = desiredResolutionService.CalculateBestResolution(supportedResolutions, streamProfile.VideoResolution, aspectRatio);
+            Resolution bestResolution = desiredResolutionService.CalculateBestResolution(supportedNonTiledResolutions, streamProfile.VideoResolution, aspectRatio);
             return streamProfile.WithResolution(bestResolution);
         }
 
