@@ -58,9 +58,9 @@ namespace Services.Components.StreamingSessions.Private
             var absoluteUri = httpRequest.Uri.IsAbsoluteUri ? httpRequest.Uri : new Uri(new Uri("http://localhost"), httpRequest.Uri);
 
             // Segments[0] is "/", so index 1 is the first path segment. With "/{guid}/x" that
-            // segment keeps its trailing slash and fails to parse as a Guid. A bare "/" throws
-            // IndexOutOfRangeException here instead of StreamingRequestException.
-            var identifierText = absoluteUri.Segments[1];
+            // segment keeps its trailing slash and fails to parse as a Guid. A bare "/" gives
+            // an empty identifier, which is rejected below as StreamingRequestException.
+            var identifierText = absoluteUri.Segments.Length > 1 ? absoluteUri.Segments[1] : string.Empty;
             Guid identifier;
             if (!Guid.TryParse(identifierText, out identifier))
                 throw new StreamingRequestException("Incorrect identifier: " + identifierText);
