@@ -221,6 +221,7 @@ namespace Services.Components.StreamingSessions.Private
                 else
                 {
                     await DenyStreamingRequestAsync(dataChannel, streamingRequest, ct);
+                    dataChannel.Close();
                 }
             }
         }
@@ -327,8 +328,7 @@ namespace Services.Components.StreamingSessions.Private
         }
 
         /// <summary>
-        /// A failed write is only logged. Unlike the bad request path, the channel is not closed
-        /// here.
+        /// A failed write is only logged; the caller closes the channel.
         /// </summary>
         private static async Task DenyStreamingRequestAsync(IDataChannel dataChannel, StreamingRequest streamingRequest, CancellationToken ct)
         {
