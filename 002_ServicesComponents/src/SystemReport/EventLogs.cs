@@ -119,8 +119,10 @@ namespace Services.Components.SystemReport
 
             if (eventLogHandle != IntPtr.Zero)
             {
-                // The result of the backup call is not checked, so a failed backup, for example
-                // when the target file already exists, goes unreported here.
+                // The native backup does not overwrite an existing file, so any previous backup
+                // is removed first. The result of the backup call is not checked, so a failed
+                // backup goes unreported here.
+                File.Delete(Path.Combine(backupPath, outputFileName));
                 NativeMethods.BackupEventLog(eventLogHandle, Path.Combine(backupPath, outputFileName));
                 // The handle is closed only on this path; if the backup call throws, the handle is
                 // not released.
