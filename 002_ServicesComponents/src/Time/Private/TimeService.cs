@@ -112,9 +112,9 @@ namespace Services.Components.Time.Private
         private async Task ConfigureNtpIfNotValidAsync(NameValueCollection result, VapixDevice device)
         {
             // The volatile server takes priority; the stored server is only consulted when the
-            // volatile one is empty.
+            // volatile one is empty or all zeros.
             string addressToVerify = result[Time.NTP.VolatileServer];
-            if (string.IsNullOrWhiteSpace(addressToVerify))
+            if (string.IsNullOrWhiteSpace(addressToVerify) || addressToVerify == new IPAddress(0).ToString())
             {
                 addressToVerify = result[Time.NTP.Server];
             }
