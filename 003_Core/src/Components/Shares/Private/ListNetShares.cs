@@ -124,7 +124,7 @@ namespace Core.Components.Shares.Private
                     // Network path not found and RPC server unavailable both mean the device could
                     // not be contacted.
                     case 0x35:
-                    case 0x6ab: throw new NoContactException("Could not contact network storage device.");
+                    case 0x6ba: throw new NoContactException("Could not contact network storage device.");
                 }
             }
 
