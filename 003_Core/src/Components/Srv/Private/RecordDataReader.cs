@@ -72,10 +72,17 @@ namespace Core.Components.Srv.Private {
         private static IEnumerable<Additional> CreateAdditionalSection(int nbrOfAdditionals, DataReader dataReader) {
             var additionalEntries = new List<Additional>();
             for (var additional = 0; additional < nbrOfAdditionals; additional++) {
-                // Each additional entry is read as a 4-byte address, so only IPv4 address records
-                // parse correctly here.
-                additionalEntries.Add(new Additional(dataReader.ReadDomainName(), dataReader.ReadUInt16(),
-                    dataReader.ReadUInt16(), dataReader.ReadUInt32(), dataReader.ReadUInt16(), new IPAddress(dataReader.ReadBytes(4))));
+                // Each additional entry's data is read by its declared length; only IPv4 and IPv6
+                // address records are kept.
+                var name = dataReader.ReadDomainName();
+                var type = dataReader.ReadUInt16();
+                var recordClass = dataReader.ReadUInt16();
+                var ttl = dataReader.ReadUInt32();
+                var dataLength = dataReader.ReadUInt16();
+                var data = dataReader.ReadBytes(dataLength);
+                if (data.Length == 4 || data.Length == 16) {
+                    additionalEntries.Add(new Additional(name, type, recordClass, ttl, dataLength, new IPAddress(data)));
+                }
             }
 
             return additionalEntries;
