@@ -109,7 +109,7 @@ namespace Core.Net
         }
 
         /// <summary>
-        /// numberOfBytes is not used; the whole array, data.Length bytes, is always sent.
+        /// Sends the first numberOfBytes bytes of data.
         /// </summary>
         public async Task<int> SendAsync(byte[] data, int numberOfBytes, IPEndPoint endpoint)
         {
@@ -119,7 +119,7 @@ namespace Core.Net
 
                 // FromAsync adapts the BeginSend/EndSend pair into a Task whose result is the
                 // number of bytes sent.
-                return await Task<int>.Factory.FromAsync(udpClient.Value.BeginSend, udpClient.Value.EndSend, data, data.Length, endpoint, null);
+                return await Task<int>.Factory.FromAsync(udpClient.Value.BeginSend, udpClient.Value.EndSend, data, numberOfBytes, endpoint, null);
             }
             catch (ObjectDisposedException)
             {
