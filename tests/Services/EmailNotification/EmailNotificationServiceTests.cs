@@ -53,11 +53,12 @@ namespace Tests.Services.EmailNotification
             using (var server = new SmtpResponder())
             {
                 AddCameras(container, 8863);
+                container.Resolve<ICameraService>().AddRange(new[] { new Camera(CameraId.NewId(), "Offline", "127.0.0.1", 8865, "ACCEC8865", new NetworkCredential("root", "pass"), 0) });
 
                 var results = container.Resolve<IEmailTestService>().SendTestEmailAsync(true, Configuration("127.0.0.1", server.Port), CancellationToken.None).Result.ToList();
                 var single = container.Resolve<IEmailTestService>().SendTestEmailAsync(false, Configuration("127.0.0.1", server.Port), CancellationToken.None).Result.Single();
 
-                Assert.Equal(new[] { true, false }, results.Select(r => r.Successful).ToArray());
+                Assert.Equal(new[] { true, false, false }, results.Select(r => r.Successful).ToArray());
                 Assert.True(single.Successful);
                 Assert.Equal(new[] { "RCPT TO:<alarm@example.com>", "Subject: Camera alarm" }, server.Lines.Where(l => l.StartsWith("RCPT") || l.StartsWith("Subject")).Distinct().ToArray());
             }
