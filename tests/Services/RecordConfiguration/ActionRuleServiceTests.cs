@@ -31,6 +31,7 @@ namespace Tests.Services.RecordConfiguration
                 var continuous = service.ListActionRulesFilterOnNameAsync(camera, new[] { "ACC_ContinuousRecording" }, CancellationToken.None).Result.Single();
                 var recording = service.ListAllRecordingActionRulesOnDeviceAsync(camera, CancellationToken.None).Result.Select(r => r.Name).OrderBy(n => n).ToArray();
                 service.RemoveAllAccActionRulesOnDeviceAsync(camera, CancellationToken.None).Wait();
+                service.UpdateLowActionRuleSwitchAsync(camera, true, CancellationToken.None).Wait();
 
                 Assert.True(disabled);
                 Assert.False(nothingDisabled);
