@@ -76,6 +76,8 @@ namespace Tests.Services.StreamingSessions
                 Assert.Equal("HTTP/1.1 404 Not Found", status);
                 Get(service, "/not-a-guid", out status);
                 Assert.Equal("HTTP/1.1 400 Bad Request", status);
+                Get(service, "/", out status);
+                Assert.Equal("HTTP/1.1 400 Bad Request", status);
                 var frames = Get(service, "/" + unreachable.Identifier, out status);
                 Assert.Equal("HTTP/1.1 200 OK", status);
                 Assert.Equal(MajorFormat.EndOfStream, frames.Single().Format);
@@ -89,13 +91,15 @@ namespace Tests.Services.StreamingSessions
 
         /// <summary>
         ///     Sends the request and reads the status line; after a 200, reads the frames up to the
-        ///     end of the stream or the given number of video frames.
+        ///     end of the stream or the given number of video frames; after any other status, checks
+        ///     that the server closes the connection.
         /// </summary>
         private static List<Frame> Get(IStreamingSessionService service, string target, out string status, int videoFrames = int.MaxValue)
         {
             using (var client = new TcpClient())
             {
                 client.Connect(service.GetConnectionEndPoint());
+                client.ReceiveTimeout = 10000;
                 var reader = new BinaryReader(client.GetStream());
                 var request = Encoding.ASCII.GetBytes("GET " + target + " HTTP/1.1\r\nHost: player\r\n\r\n");
                 client.GetStream().Write(request, 0, request.Length);
@@ -106,6 +110,11 @@ namespace Tests.Services.StreamingSessions
                 }
 
                 status = head.Trim();
+                if (!status.EndsWith("200 OK", StringComparison.Ordinal))
+                {
+                    Assert.Equal(-1, client.GetStream().ReadByte());
+                }
+
                 var frames = new List<Frame>();
                 while (status.EndsWith("200 OK", StringComparison.Ordinal) && frames.Count(f => f.Format == MajorFormat.Video) < videoFrames && frames.LastOrDefault()?.Format != MajorFormat.EndOfStream)
                 {
