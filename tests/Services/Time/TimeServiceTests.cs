@@ -40,7 +40,7 @@ namespace Tests.Services.Time
                 Assert.Equal("NTP", Parameter(camera, "Time.SyncSource"));
                 Assert.InRange(camera.UtcTime, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
 
-                camera.SetParameters(new System.Collections.Generic.Dictionary<string, string> { { "Time.POSIXTimeZone", "ACC-05:00:00ACC" }, { "Time.NTP.Server", "10.0.0.1" } });
+                camera.SetParameters(new System.Collections.Generic.Dictionary<string, string> { { "Time.POSIXTimeZone", "ACC-05:00:00ACC" }, { "Time.NTP.Server", "10.0.0.1" }, { "Time.NTP.VolatileServer", "0.0.0.0" } });
                 await time.InstallTimeZoneIfNotInstalledAsync(device);
                 await time.InstallNtpServerAsync(device);
                 Assert.Equal("ACC-05:00:00ACC", Parameter(camera, "Time.POSIXTimeZone"));
