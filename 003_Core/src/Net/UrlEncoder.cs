@@ -25,8 +25,8 @@ namespace Core.Net
 
             // Encoding happens on bytes, so each non-ASCII character becomes one %xx triple per
             // byte; é in UTF-8 gives %c3%a9.
-            var strings = encoding.GetBytes(urlString);
-            return Encoding.ASCII.GetString(UrlEncode(strings));
+            var bytes = encoding.GetBytes(urlString);
+            return Encoding.ASCII.GetString(UrlEncode(bytes));
         }
 
         private static byte[] UrlEncode(byte[] bytes)

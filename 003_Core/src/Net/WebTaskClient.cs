@@ -154,12 +154,11 @@ namespace Core.Net
         }
 
         /// <summary>
-        /// Neither argument is a source; both are tokens, and cancelling either one cancels the
-        /// result.
+        /// Cancelling either token cancels the result.
         /// </summary>
-        private static CancellationTokenSource CreateLinkedTokenSource(CancellationToken ct, CancellationToken cts)
+        private static CancellationTokenSource CreateLinkedTokenSource(CancellationToken timeoutToken, CancellationToken ct)
         {
-            return CancellationTokenSource.CreateLinkedTokenSource(ct, cts);
+            return CancellationTokenSource.CreateLinkedTokenSource(timeoutToken, ct);
         }
     }
 }

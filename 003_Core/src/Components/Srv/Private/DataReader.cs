@@ -111,8 +111,8 @@ namespace Core.Components.Srv.Private
 
                     // A fresh reader is used so this reader's position stays just after the two
                     // pointer bytes.
-                    DataReader jmrb = new DataReader(this.data, jumpTo);
-                    ret.Append(jmrb.ReadDomainName());
+                    DataReader jumpReader = new DataReader(this.data, jumpTo);
+                    ret.Append(jumpReader.ReadDomainName());
                     // A pointer always ends the name, so the labels before it are prefixed to the
                     // name it points to.
                     return ret.ToString();
