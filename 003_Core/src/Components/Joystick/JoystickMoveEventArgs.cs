@@ -15,17 +15,17 @@ namespace Core.Components.Joystick
             Z = z;
         }
         /// <summary>
-        /// X telvonex of a joystick
+        /// X axis of a joystick
         /// </summary>
         public int X { get; private set; }
 
         /// <summary>
-        /// Y telvonex of a joystick
+        /// Y axis of a joystick
         /// </summary>
         public int Y { get; private set; }
 
         /// <summary>
-        /// Z telvonex of a joystick, not activated on all joysticks.
+        /// Z axis of a joystick, not activated on all joysticks.
         /// </summary>
         public int Z { get; private set; }
 

@@ -17,7 +17,7 @@ namespace Core.Components.Joystick.Private
     internal class Joystick : IJoystick
     {
         /// <summary>
-        /// Change in an telvonex value at or below this is treated as noise and not reported.
+        /// Change in an axis value at or below this is treated as noise and not reported.
         /// </summary>
         private const int GenericThreshold = 10;
         private const int TelvonexThreshold = 5;
@@ -120,27 +120,27 @@ namespace Core.Components.Joystick.Private
         }
 
         /// <summary>
-        /// Raises an event only when some telvonex has moved past the threshold from the last reported
+        /// Raises an event only when some axis has moved past the threshold from the last reported
         /// position, which then becomes the new baseline.
         /// </summary>
         private void JoystickDeviceMove(object sender, JoystickMoveEventArgs joystickMoveEventArgs)
         {
-            var xTelvonexIsWithInThreshold = MovementIsWithinThreshold(joystickMoveEventArgs.X, currentJoystickMove.X);
-            var yTelvonexIsWithInThreshold = MovementIsWithinThreshold(InvertTelvonex(joystickMoveEventArgs.Y), currentJoystickMove.Y);
-            var zTelvonexIsWithInThreshold = MovementIsWithinThreshold(joystickMoveEventArgs.Z, currentJoystickMove.Z);
+            var xAxisIsWithInThreshold = MovementIsWithinThreshold(joystickMoveEventArgs.X, currentJoystickMove.X);
+            var yAxisIsWithInThreshold = MovementIsWithinThreshold(InvertAxis(joystickMoveEventArgs.Y), currentJoystickMove.Y);
+            var zAxisIsWithInThreshold = MovementIsWithinThreshold(joystickMoveEventArgs.Z, currentJoystickMove.Z);
 
-            if(xTelvonexIsWithInThreshold && yTelvonexIsWithInThreshold && zTelvonexIsWithInThreshold)
+            if(xAxisIsWithInThreshold && yAxisIsWithInThreshold && zAxisIsWithInThreshold)
                 return;
 
             // Y is negated before it is stored and reported, so the next raw Y is negated too
             // before it is compared.
-            currentJoystickMove = new JoystickMoveEventArgs(joystickMoveEventArgs.X, InvertTelvonex(joystickMoveEventArgs.Y), joystickMoveEventArgs.Z);
+            currentJoystickMove = new JoystickMoveEventArgs(joystickMoveEventArgs.X, InvertAxis(joystickMoveEventArgs.Y), joystickMoveEventArgs.Z);
             JoystickMove?.Invoke(sender, currentJoystickMove);
         }
 
-        private static int InvertTelvonex(int telvonexValue)
+        private static int InvertAxis(int axisValue)
         {
-            return telvonexValue * -1;
+            return axisValue * -1;
         }
 
         private bool MovementIsWithinThreshold(int value, int oldValue)

@@ -13,19 +13,19 @@ namespace Core.Components.Joystick.Private
         private const int TelvonexDeadZone = 50;
         private const int TelvonexOverlap = 10;
 
-        // TelvonexZ not used on all joysticks, could need to be changed to support
+        // Axis Z not used on all joysticks, could need to be changed to support
         // other joystick models.
-        private const int JoystickTelvonexX = 0;
-        private const int JoystickTelvonexY = 1;
-        private const int JoystickTelvonexZ = 2;
+        private const int JoystickAxisX = 0;
+        private const int JoystickAxisY = 1;
+        private const int JoystickAxisZ = 2;
 
         // These parameters are mostley unused, could be changed to further 
         // enhance the user experience.
         private const int DefaultThreshold = 1;
         private const int DefaultSensitivity = 1;
         private const float DefaultCurveCoeff = 0.5f;
-        private const bool DefaultInvertedYTelvonex = false;
-        private const bool DefaultInvertedTelvonex = false;
+        private const bool DefaultInvertedYAxis = false;
+        private const bool DefaultInvertedAxis = false;
 
         private const int JoystickActivatedStatus = 7;
 
@@ -73,9 +73,9 @@ namespace Core.Components.Joystick.Private
 
             currentJoystickDevice = GetJoystick(nbrJoysticks);
             hasTelvonexName = HasTelvonexName(currentJoystickDevice);
-            SetConfiguration(JoystickTelvonexX, DeadZone, Overlap, DefaultInvertedTelvonex);
-            SetConfiguration(JoystickTelvonexY, DeadZone, Overlap, DefaultInvertedYTelvonex);
-            SetConfiguration(JoystickTelvonexZ, DeadZone, Overlap, DefaultInvertedTelvonex);
+            SetConfiguration(JoystickAxisX, DeadZone, Overlap, DefaultInvertedAxis);
+            SetConfiguration(JoystickAxisY, DeadZone, Overlap, DefaultInvertedYAxis);
+            SetConfiguration(JoystickAxisZ, DeadZone, Overlap, DefaultInvertedAxis);
         }
 
         public void DeactivateJoystick()
@@ -97,12 +97,12 @@ namespace Core.Components.Joystick.Private
             return joystick.Name.Contains(TelvonexJoystickName);
         }
 
-        private void SetConfiguration(int telvonex, int deadzone, int overlap, bool invertedTelvonex)
+        private void SetConfiguration(int axis, int deadzone, int overlap, bool invertedAxis)
         {
             try
             {
-                currentJoystickDevice.SetConfiguration(telvonex, deadzone, overlap, DefaultThreshold,
-                    DefaultSensitivity, DefaultCurveCoeff, invertedTelvonex);
+                currentJoystickDevice.SetConfiguration(axis, deadzone, overlap, DefaultThreshold,
+                    DefaultSensitivity, DefaultCurveCoeff, invertedAxis);
             }
             catch (System.Runtime.InteropServices.COMException comException)
             {
