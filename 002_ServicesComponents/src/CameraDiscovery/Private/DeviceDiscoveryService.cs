@@ -38,12 +38,12 @@ namespace Services.Components.CameraDiscovery.Private
         public async Task GetDeviceAddressesAsync(Action<DeviceConnectionInfo> deviceFoundAction, CancellationToken ct)
         {
             // A device is reported only when its address matches the configured pattern and
-            // IsAlreadyAdded returns true, which here means the camera still has room to be added.
+            // CanBeAdded returns true, which means the camera still has room to be added.
             Action<DeviceConnectionInfo> reportAction =
                 discoveredDevice =>
                 {
                     if (this.addressRangeFilter.IsAllowed(discoveredDevice.Address) &&
-                        this.existingDeviceFilter.IsAlreadyAdded(discoveredDevice.SerialNumber))
+                        this.existingDeviceFilter.CanBeAdded(discoveredDevice.SerialNumber))
                     {
                         deviceFoundAction(discoveredDevice);
                     }

@@ -8,7 +8,7 @@ namespace Services.Components.CameraDiscovery.Private
     using Services.Components.CameraCapabilities;
 
     /// <summary>
-    /// Despite the name, IsAlreadyAdded returns true when the device may still be added.
+    /// CanBeAdded returns true when the device may still be added.
     /// </summary>
     internal class ExistingDeviceFilter : IExistingDeviceFilter
     {
@@ -25,7 +25,7 @@ namespace Services.Components.CameraDiscovery.Private
             this.capabilitiesService = capabilitiesService;
         }
 
-        public bool IsAlreadyAdded(string serialNumber)
+        public bool CanBeAdded(string serialNumber)
         {
             var existingCameras = this.cameraService.Cameras.Where(c => c.SerialNumber == serialNumber).ToList();
             if (!existingCameras.Any())

@@ -5,6 +5,6 @@ namespace Services.Components.CameraDiscovery.Private
     /// </summary>
     internal interface IExistingDeviceFilter
     {
-        bool IsAlreadyAdded(string serialNumber);
+        bool CanBeAdded(string serialNumber);
     }
 }
