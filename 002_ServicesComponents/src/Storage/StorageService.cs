@@ -366,9 +366,9 @@ namespace Services.Components.Storage
             // Null is returned unless both parameters are present, the maximum age parses as an
             // integer and the policy is "fifo" compared without regard to case. For example,
             // policy "FIFO" with age "30" gives 30, while policy "none" with age "30" gives null.
-            var parsed = !string.IsNullOrWhiteSpace(policyValue)
+            var hasPolicyAndMaxAge = !string.IsNullOrWhiteSpace(policyValue)
                 && !string.IsNullOrWhiteSpace(maxAgeValue);
-            if (parsed)
+            if (hasPolicyAndMaxAge)
             {
                 var isValid = int.TryParse(maxAgeValue, out var maxAge);
                 var isOnState = policyValue.Equals("fifo", StringComparison.OrdinalIgnoreCase);

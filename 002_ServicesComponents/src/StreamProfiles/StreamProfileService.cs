@@ -133,12 +133,12 @@ namespace Services.Components.StreamProfiles
             List<StreamProfile> result = new List<StreamProfile>();
             try
             {
-                NameValueCollection resultString = await GetStreamProfileParametersAsync(camera, ct);
+                NameValueCollection parameters = await GetStreamProfileParametersAsync(camera, ct);
                 foreach (var streamProfileName in streamProfileNames)
                 {
                     // One profile can match several names and then appears more than once in the
                     // result.
-                    result.AddRange(ParseStreamProfilesContainingName(streamProfileName, resultString));
+                    result.AddRange(ParseStreamProfilesContainingName(streamProfileName, parameters));
                 }
             }
             catch (VapixException ex)
@@ -362,17 +362,17 @@ namespace Services.Components.StreamProfiles
             List<StreamProfile> streamProfilesToAdd = new List<StreamProfile>();
 
             string streamProfileNameHigh = streamProfileSettingsService.GetDefaultHighProfileName(camera);
-            StreamProfile newHighStreamProfile = ParseStreamProfile(streamProfileNameHigh, parameters);
+            StreamProfile existingHighStreamProfile = ParseStreamProfile(streamProfileNameHigh, parameters);
             // A profile is created only when no profile with the exact default name exists. An
             // existing profile is left as it is, even if its settings differ from the defaults.
-            if (newHighStreamProfile == null)
+            if (existingHighStreamProfile == null)
             {
                 streamProfilesToAdd.Add(await GetDefaultHighStreamProfileAsync(camera, parameters, ct));
             }
 
             string streamProfileNameLow = streamProfileSettingsService.GetDefaultLowProfileName(camera);
-            StreamProfile newLowStreamProfile = ParseStreamProfile(streamProfileNameLow, parameters);
-            if (newLowStreamProfile == null)
+            StreamProfile existingLowStreamProfile = ParseStreamProfile(streamProfileNameLow, parameters);
+            if (existingLowStreamProfile == null)
             {
                 streamProfilesToAdd.Add(await GetDefaultLowStreamProfileAsync(camera, parameters, ct));
             }
