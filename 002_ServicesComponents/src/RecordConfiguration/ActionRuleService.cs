@@ -454,25 +454,20 @@ namespace Services.Components.RecordConfiguration
             return rule.IsEnabled && (rule.Name == this.streamProfileSettingsService.GetDefaultContinuousProfileName(device) || rule.Name == this.streamProfileSettingsService.GetDefaultMotionProfileName(device));
         }
 
-        private bool IsStreamProfileHighOrNonSpecified(ActionRule rule)
-        {
-            return rule.Name.Equals(this.lowActionRuleNameSetting.Value);
-        }
-
         private async Task<bool> IsLowRuleNeededAsync(VapixCamera device, IEnumerable<ActionRule> enabledRules, CancellationToken ct)
         {
             // This is true when the enabled rules carry more than one distinct name, for example
             // both a continuous and a motion rule. In that case no low rule is made. On an empty
             // sequence it is false, and First is never evaluated.
-            bool isAnyRuleEnabled = enabledRules.Contains(rule => rule.Name != enabledRules.First().Name);
+            bool hasDifferentRuleNames = enabledRules.Contains(rule => rule.Name != enabledRules.First().Name);
             bool isAnyRuleLowStreamProfile = enabledRules.Any(this.IsActionRuleWithLowStreamProfile);
             // A low rule is needed only when there is exactly one kind of enabled recording rule,
             // that rule does not already record a low stream profile, and the high profile's
             // resolution is large enough. A missing high profile yields an unknown resolution,
             // which decides the result.
-            if (enabledRules.Any() && !isAnyRuleEnabled && !isAnyRuleLowStreamProfile)
+            if (enabledRules.Any() && !hasDifferentRuleNames && !isAnyRuleLowStreamProfile)
             {
-                var maxResolution = await this.GetPixelCountForHighResolutionAsync(device, ct);
+                var maxResolution = await this.GetHighProfileResolutionAsync(device, ct);
                 return maxResolution.IsHighEnoughForMultistream;
             }
 
@@ -502,9 +497,9 @@ namespace Services.Components.RecordConfiguration
 
         private async Task CreateDisabledLowActionRulesAsync(VapixCamera device, IEnumerable<ActionRule> actionRules, CancellationToken ct)
         {
-            // This picks rules by the exact low rule name, the same test as IsActionRuleNameLow.
-            // An existing low rule is disabled in place rather than created again.
-            var lowRules = actionRules.Where(this.IsStreamProfileHighOrNonSpecified).ToList();
+            // This picks rules by the exact low rule name. An existing low rule is disabled in
+            // place rather than created again.
+            var lowRules = actionRules.Where(this.IsActionRuleNameLow).ToList();
             if (lowRules.Any())
             {
                 // Only the enabled low rules are rewritten. If every one is already disabled, the
@@ -544,7 +539,7 @@ namespace Services.Components.RecordConfiguration
             return allActionRules.Where(rule => actionRuleNames.Any(actionRuleName => rule.Name.Equals(actionRuleName))).ToList();
         }
 
-        private async Task<Resolution> GetPixelCountForHighResolutionAsync(VapixCamera device, CancellationToken ct)
+        private async Task<Resolution> GetHighProfileResolutionAsync(VapixCamera device, CancellationToken ct)
         {
             var highStreamProfile = await this.streamProfileService.TryGetStreamProfileAsync(device, this.streamProfileSettingsService.GetDefaultHighProfileNamePrefix(), ct);
 

@@ -31,13 +31,13 @@ namespace Services.Components.RecordConfiguration
             Parameter.Requires(preBuffer >= 0, "preBuffer must not be a negative number");
             Parameter.Requires(postBuffer >= 0, "postBuffer must not be a negative number");
 
-            Action a;
+            Action recordAction;
 
             // The bounded template is preferred; the unlimited one is used only when the device
             // lacks it.
             if (supportedActionTemplates.Contains(RecordToLocalStorage.TemplateId))
             {
-                a = new RecordToLocalStorage(
+                recordAction = new RecordToLocalStorage(
                     actionRuleNameBuilder.GetActionName(recordingType),
                     BuildStreamOptions(device, streamProfileName),
                     preBuffer,
@@ -47,7 +47,7 @@ namespace Services.Components.RecordConfiguration
             }
             else if (supportedActionTemplates.Contains(RecordToLocalStorageUnlimited.TemplateId))
             {
-                a = new RecordToLocalStorageUnlimited(
+                recordAction = new RecordToLocalStorageUnlimited(
                     actionRuleNameBuilder.GetActionName(recordingType),
                     BuildStreamOptions(device, streamProfileName),
                     preBuffer,
@@ -105,7 +105,7 @@ namespace Services.Components.RecordConfiguration
             if (scheduleId != null)
                 scheduleIds = new List<string> { scheduleId };
 
-            return new ActionRule(ruleName, isEnabled, a, eventConditions: evd, scheduleIds: scheduleIds);
+            return new ActionRule(ruleName, isEnabled, recordAction, eventConditions: evd, scheduleIds: scheduleIds);
         }
 
         /// <summary>

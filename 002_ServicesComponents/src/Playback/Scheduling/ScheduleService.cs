@@ -537,10 +537,9 @@ namespace Services.Components.Playback.Scheduling
                     }
                     else
                     {
-                        // Here true means a later clip exists, so the result is
-                        // NoRecordingAvailable rather than RecordingEnded.
-                        var hadPreviousRecording = position < schedule.CurrentScheduledStartTime;
-                        var reason = hadPreviousRecording ? ScheduleTrigger.NoRecordingAvailable : ScheduleTrigger.RecordingEnded;
+                        // A later clip gives NoRecordingAvailable rather than RecordingEnded.
+                        var hasLaterRecording = position < schedule.CurrentScheduledStartTime;
+                        var reason = hasLaterRecording ? ScheduleTrigger.NoRecordingAvailable : ScheduleTrigger.RecordingEnded;
                         events.Add(new ScheduleTriggeredEventArgs(schedule.CameraId, false, reason));
                     }
                 }
