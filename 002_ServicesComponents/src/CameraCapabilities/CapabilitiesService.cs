@@ -379,24 +379,24 @@ ViewAreaEnabled
                 if (panMin == -180
                     && panMax == 180)
                 {
-                    if (tiltMin == -90
-&& tiltMax == 0)
+                    if (tiltMin == MinusNinety
+                        && tiltMax == Zero)
                     {
                         return TiltOrientation.Ceiling;
                     }
 
-                    if (tiltMin == 0
-&& tiltMax == 90)
+                    if (tiltMin == Zero
+                        && tiltMax == Ninety)
                     {
                         return TiltOrientation.Desk;
                     }
                 }
                 else
                 {
-                    if (panMin == -90
-                        && panMax == 90
-                        && tiltMin == -90
-                        && tiltMax == 90)
+                    if (panMin == MinusNinety
+                        && panMax == Ninety
+                        && tiltMin == MinusNinety
+                        && tiltMax == Ninety)
                     {
                         return TiltOrientation.Wall;
                     }

@@ -32,25 +32,25 @@ namespace Services.Components.Diagnostics
 
             // Larger units are checked first, so the first threshold reached picks the unit and
             // the value is always 1 or more.
-            if (size >= 1024L * 1024 * 1024 * 1024)
+            if (size >= divisorTerabytes)
             {
                 var sizeTB = size / divisorTerabytes;
                 return string.Format(CultureInfo.InvariantCulture, "{0} TB", GetFractionString(sizeTB));
             }
 
-            if (size >= 1024 * 1024 * 1024)
+            if (size >= divisorGigabytes)
             {
                 var sizeGB = size / divisorGigabytes;
                 return string.Format(CultureInfo.InvariantCulture, "{0} GB", GetFractionString(sizeGB));
             }
 
-            if (size >= 1024 * 1024)
+            if (size >= divisorMegabytes)
             {
                 var sizeMB = size / divisorMegabytes;
                 return string.Format(CultureInfo.InvariantCulture, "{0} MB", GetFractionString(sizeMB));
             }
 
-            if (size >= 1024)
+            if (size >= divisorKilobytes)
             {
                 var sizeKB = size / divisorKilobytes;
                 return string.Format(CultureInfo.InvariantCulture, "{0} KB", GetFractionString(sizeKB));

@@ -29,9 +29,9 @@ namespace Services.Components.Diagnostics
         public void Start()
         {
             Log.Info("Resource monitor started");
-            // A dueTime of 0 logs immediately. A period of -1 makes the timer fire only once until
-            // Change re-arms it.
-            this.timer = new Timer(this.TimerCallback, state: null, dueTime: 0, period: -1);
+            // A dueTime of 0 logs immediately. An infinite period makes the timer fire only once
+            // until Change re-arms it.
+            this.timer = new Timer(this.TimerCallback, state: null, dueTime: 0, period: Timeout.Infinite);
             SystemEvents.PowerModeChanged += this.PowerModeChanged;
         }
 
@@ -75,7 +75,7 @@ namespace Services.Components.Diagnostics
                 {
                     // The next run is scheduled only after logging finishes, so the interval is
                     // measured from the end of the previous run.
-                    this.timer.Change(this.diagnosticsLogInterval, -1);
+                    this.timer.Change(this.diagnosticsLogInterval, Timeout.Infinite);
                 }
             }
         }
@@ -102,7 +102,7 @@ namespace Services.Components.Diagnostics
                 {
                     if (this.timer != null)
                     {
-                        this.timer.Change(this.diagnosticsLogInterval, -1);
+                        this.timer.Change(this.diagnosticsLogInterval, Timeout.Infinite);
                     }
                 }
             }
