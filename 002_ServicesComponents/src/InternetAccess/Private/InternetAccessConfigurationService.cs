@@ -204,11 +204,10 @@ namespace Services.Components.InternetAccess.Private
 
 			// Each step's exceptions are turned into a state, so the traversal step still runs
 			// when the name-service step fails.
-			SiteCameraState siteCameraState = await HandleExceptionsAsync(
+			SiteCameraState telvonexDisablingState = await HandleExceptionsAsync(
 				this.telvonexNSService.DisableTelvonexNSAsync(camera, ct), 
 				camera, 
 				state);
-			var telvonexDisablingState = siteCameraState;
 
 			SiteCameraState gatewayDisablingState = await HandleExceptionsAsync(
 				this.gatewayService.DisableNATTraversalAsync(camera, ct), 
@@ -259,7 +258,6 @@ namespace Services.Components.InternetAccess.Private
 		/// </summary>
 		private static async Task<SiteCameraState> HandleExceptionsAsync(Task task, Camera camera, SiteCameraState initialState)
 		{
-			string message;
 			try
 			{
 				await task;
@@ -271,8 +269,7 @@ namespace Services.Components.InternetAccess.Private
 				// contact.
 				if (IsInternalServerError(e))
 				{
-					message = "Error when disabling Remote Access. camera: {0}, error: {1}";
-					Log.Warn(message, camera.Id, e.Message);
+					Log.Warn("Error when disabling Remote Access. camera: {0}, error: {1}", camera.Id, e.Message);
 					return SiteCameraState.CameraMyTelvonexCommunicationError;
 				}
 				Log.Warn("Could not contact camera: {0}, {1}", camera, e);

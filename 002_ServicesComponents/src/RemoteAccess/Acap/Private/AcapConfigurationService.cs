@@ -114,13 +114,11 @@ namespace Services.Components.RemoteAccess.Acap.Private
             var id = new DeviceSerialNumber(camera.SerialNumber);
 
             // The TLS channel is opened with the camera's serial number and the application
-            // certificate; the steps below send data only over this stream.
-            var sslStream = await sslConnectionService.TurnOnSslConnectionAsync(client.GetStream(), id,
-                applicationCertificate);
-
-            // Salt, then address, then token are sent in this order on one stream; disposing the
-            // stream closes the channel once the last step is done or one of them throws.
-            using (var secureStream = sslStream)
+            // certificate; the steps below send data only over this stream. Salt, then address,
+            // then token are sent in this order on it; disposing the stream closes the channel
+            // once the last step is done or one of them throws.
+            using (var secureStream = await sslConnectionService.TurnOnSslConnectionAsync(client.GetStream(), id,
+                applicationCertificate))
             {
                 await saltConfigurationService.ConfigureAsync(secureStream, ct);
                 await addressConfigurationService.ConfigureAsync(secureStream, ct);

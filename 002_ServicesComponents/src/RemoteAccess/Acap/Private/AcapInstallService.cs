@@ -92,8 +92,7 @@ namespace Services.Components.RemoteAccess.Acap.Private
                         // decided by the readiness check inside ConfigureAcapAsync.
                         await UploadAndStartAcapAsync(camera, acapCharacteristics, ct);
 
-                        var configureResult = await ConfigureAcapAsync(camera, ct);
-                        return configureResult;
+                        return await ConfigureAcapAsync(camera, ct);
                     });
         }
 

@@ -107,9 +107,7 @@ namespace Services.Components.RemoteAccess.Certificates.Private
 
         private static string Serialize(CertificateData certificateData)
         {
-            ExportedCertificateData exportedCertificates = ExportCertificates(certificateData);
-            string json = JsonConvert.SerializeObject(exportedCertificates);
-            return json;
+            return JsonConvert.SerializeObject(ExportCertificates(certificateData));
         }
 
         /// <summary>
@@ -118,10 +116,9 @@ namespace Services.Components.RemoteAccess.Certificates.Private
         /// </summary>
         private static ExportedCertificateData ExportCertificates(CertificateData certificateData)
         {
-            var certificate = new ExportedCertificateData(
+            return new ExportedCertificateData(
                 Convert.ToBase64String(GetBytes(certificateData.ApplicationCertificate)),
                 certificateData.DeviceCertificates.ToDictionary(x => x.Key.ToString(), x => x.Value.Fingerprint));
-            return certificate;
         }
 
         /// <summary>

@@ -36,8 +36,7 @@ namespace Services.Components.RemoteAccess.Certificates.Private
 
         public async Task<CertificateData> GetStoredCertificatesAsync(CancellationToken ct)
         {
-            var certificateData = await this.GetCertificateDataAsync(ct);
-            return certificateData;
+            return await this.GetCertificateDataAsync(ct);
         }
 
         public async Task<CertificateData> SaveCertificatesAsync(CertificateData certificateData, CancellationToken ct)
@@ -138,8 +137,7 @@ namespace Services.Components.RemoteAccess.Certificates.Private
                 var data = await this.remoteStorageService.GetDataAsync(
                     this.tokenCredentialsService.GetCredentials(),
                     ct);
-                var certificateData = this.dataConverter.ConvertToCertificateData(data);
-                return certificateData;
+                return this.dataConverter.ConvertToCertificateData(data);
             }
             catch (TelvonexWebException e)
             {

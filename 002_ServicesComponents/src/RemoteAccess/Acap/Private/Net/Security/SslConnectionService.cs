@@ -45,17 +45,15 @@ namespace Services.Components.RemoteAccess.Acap.Private.Net.Security
 
             var clientCertificates = new X509Certificate2Collection();
             clientCertificates.Add(applicationCertificate);
-            var certificates = clientCertificates;
             Log.Debug("Application certificate: {0}", applicationCertificate);
 
-            await AuthenticateAsClientAsync(sslStream, certificates);
+            await AuthenticateAsClientAsync(sslStream, clientCertificates);
 
             // Await storage of device certificate fingerprint. Verify can also issue request to storage, and a certificate might be
             // requested twice if stream close fast, e.g. VersionCheck and HandShakeConnection.
             await SaveDeviceCertificateAsync(fingerPrint, deviceSerialNumber);
 
-            var sslStreamWrapper = streamWrapperFactory(sslStream);
-            return sslStreamWrapper;
+            return streamWrapperFactory(sslStream);
         }
 
         private async Task SaveDeviceCertificateAsync(string fingerPrint, DeviceSerialNumber deviceSerialNumber)

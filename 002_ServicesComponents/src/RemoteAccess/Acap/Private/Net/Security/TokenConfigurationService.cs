@@ -130,9 +130,7 @@ namespace Services.Components.RemoteAccess.Acap.Private.Net.Security
                 password.Password,
                 password.Salt);
 
-            var credentials = await this.credentialsResolver.GetOAuthCredentialsAsync(param, clientCertificate, ct);
-
-            return credentials;
+            return await this.credentialsResolver.GetOAuthCredentialsAsync(param, clientCertificate, ct);
         }
 
         private static SetupRequest CreateSignatureRequest(RemotePassword password)
