@@ -33,15 +33,12 @@ namespace Services.Components.MediaStreaming
             Parameter.RequiresNotNull(resolution);
             Parameter.Requires(frameRate >= 0);
 
-            // Create an invariant culture object that is used during int to string conversions below
-            var stringFormat = CultureInfo.InvariantCulture;
-
             // Invariant culture keeps the frame rate in plain digits whatever the machine's locale
             // is.
             this.queryParameters = new Dictionary<string, string>
                                        {
                                            { "resolution", resolution.ToString() }, 
-                                           { "fps", frameRate.ToString(stringFormat) }, 
+                                           { "fps", frameRate.ToString(CultureInfo.InvariantCulture) }, 
                                        };
         }
 

@@ -62,12 +62,11 @@ namespace Services.Components.Snapshot
 
         private async Task<Stream> GetSnapshotAsync(VapixVideoSource device, Resolution desiredResolution, bool useOverview, CancellationToken ct)
         {
-            var resolutionsTask = GetResolutionsAsync(device.Address,
-                                                      device.Port,
-                                                      device.Credentials,
-                                                      device.VideoSourceIndex,
-                                                      ct);
-            var resolutions = await resolutionsTask;
+            var resolutions = await GetResolutionsAsync(device.Address,
+                                                        device.Port,
+                                                        device.Credentials,
+                                                        device.VideoSourceIndex,
+                                                        ct);
 
             SnapshotOptions snapshotOptions;
             // An empty list means the resolutions could not be read, so the camera picks its own

@@ -86,11 +86,10 @@ namespace Services.Components.SystemReport
                     throw new DxDiagReportException("Could not start DxDiag process.");
                 }
 
-                var timeout = WaitForProcessTime;
                 // Blocks this thread for up to five minutes, which is why the work runs through
                 // TaskEx.Run; the token is not observed during this wait.
                 var processSuccessfulClosed = process.WaitForExit(
-                    (int)timeout.TotalMilliseconds);
+                    (int)WaitForProcessTime.TotalMilliseconds);
                 if (!processSuccessfulClosed)
                 {
                     Log.Error("Problems creating DxDiag report. Gave up after {0}.", WaitForProcessTime);

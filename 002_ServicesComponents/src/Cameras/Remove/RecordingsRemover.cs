@@ -69,9 +69,7 @@ namespace Services.Components.Cameras.Remove
 
             await this.UnbindNetworkShareAsync(cameraToRemove, networkShare, ct);
 
-            var property = await this.removeCameraOperation.RemoveAsync(cameraToRemove, ct);
-            
-            return property;
+            return await this.removeCameraOperation.RemoveAsync(cameraToRemove, ct);
         }
 
         private async Task UnmountNetworkShareAsync(Camera cameraToRemove, NetworkShare networkShare, CancellationToken ct)

@@ -43,8 +43,7 @@ namespace Services.Components.DeviceConnection.Private
         /// <returns></returns>
         public async Task<bool> TryContactDeviceAsync(DeviceConnectionInfo deviceConnectionInfo, NetworkCredential credentials, CancellationToken ct)
         {
-            var connected = await CheckConnectivityAsync(deviceConnectionInfo, credentials, connectivityCheckTimeout, ct);
-            return connected;
+            return await CheckConnectivityAsync(deviceConnectionInfo, credentials, connectivityCheckTimeout, ct);
         }
 
         /// <summary>
@@ -56,8 +55,7 @@ namespace Services.Components.DeviceConnection.Private
         /// <returns></returns>
         public async Task<bool> CheckConnectivityAsync(DeviceConnectionInfo deviceConnectionInfo, NetworkCredential credentials, CancellationToken ct)
         {
-            var connected = await CheckConnectivityAsync(deviceConnectionInfo, credentials, longConnectivityCheckTimeout, ct);
-            return connected;
+            return await CheckConnectivityAsync(deviceConnectionInfo, credentials, longConnectivityCheckTimeout, ct);
         }
 
         /// <summary>

@@ -51,7 +51,6 @@ namespace Services.Components.GraphicsCards.Private
          // share the same list.
          var graphicsCards =
             this.videoControllerSearcher.ListControllers()
-            .Cast<VideoController>()
             .Where(videoController => videoController.AdapterRam != null)
             .Where(videoController => videoController.AdapterId != 0)
             .Where(videoController => videoController.Name != null)
@@ -59,7 +58,7 @@ namespace Services.Components.GraphicsCards.Private
             .Select(videoController => new GraphicsCard(videoController.AdapterId, videoController.Name)).ToList();
 
          Log.Info("Graphics cards found: {0}", string.Join(",", graphicsCards.Select(item => item.ToString())));
-         return graphicsCards.AsEnumerable();
+         return graphicsCards;
       }
    }
 }

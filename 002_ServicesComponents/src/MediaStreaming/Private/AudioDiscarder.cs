@@ -80,8 +80,7 @@ namespace Services.Components.MediaStreaming.Private
                     // video media type so downstream filters do not expect audio that will never
                     // arrive.
                     var mediaArray = TelvonexMediaTypeArray.Parse(mediaFrame.GetData());
-                    var mediaFrame2 = new MediaTypeFrame(new TelvonexMediaTypeArray(mediaArray.VideoMediaType));
-                    output.Write(mediaFrame2);
+                    output.Write(new MediaTypeFrame(new TelvonexMediaTypeArray(mediaArray.VideoMediaType)));
                     break;
                 case MajorFormat.Audio:
                     // Audio frames are dropped here and never forwarded.

@@ -259,8 +259,7 @@ namespace Services.Components.StreamingSessions.Private
                 return;
             }
             
-            StreamingClientConnectedEventArgs e2 = new StreamingClientConnectedEventArgs(connectionPoint);
-            this.OnClientConnected(e2);
+            this.OnClientConnected(new StreamingClientConnectedEventArgs(connectionPoint));
 
             await this.ExecuteFilterChainAsync(filterChainRunner, connectionPoint, ct);
         }

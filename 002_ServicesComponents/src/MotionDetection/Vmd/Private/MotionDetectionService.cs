@@ -60,8 +60,7 @@ namespace Services.Components.MotionDetection.Vmd.Private
             IList<MotionDetectionWindow> windows = ParseMotionDetectionWindows(parameters, device, isMultipleViewDevice);
             string includeWindowName = GetIncludeWindowName(device, isMultipleViewDevice);
             // Read-only. The result is null when no window has the expected name.
-            MotionDetectionWindow window = windows.FirstOrDefault(w => w.Name == includeWindowName);
-            return window;
+            return windows.FirstOrDefault(w => w.Name == includeWindowName);
         }
 
         public async Task<MotionDetectionWindow> GetOrAddDefaultMotionDetectionWindowAsync(VapixVideoSource device, CancellationToken ct)
