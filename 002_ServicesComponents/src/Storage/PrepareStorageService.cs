@@ -62,8 +62,7 @@ namespace Services.Components.Storage
 
                         if (disk.Status == DiskConnectionStatus.Unmounted)
                         {
-                            var installedDisk = await this.InstallDiskAsync(address, port, credentials, disk, maxCleanUpAge);
-                            return installedDisk;
+                            return await this.InstallDiskAsync(address, port, credentials, disk, maxCleanUpAge);
                         }
 
                         // An ext4 disk in any other status falls through to the exception after
@@ -85,8 +84,7 @@ namespace Services.Components.Storage
                         // The Disk passed in still describes the vfat state. InstallDiskAsync
                         // reads the disk back from the camera, so the returned Disk reflects the
                         // new format and mount.
-                        var installedDisk = await this.InstallDiskAsync(address, port, credentials, disk, maxCleanUpAge);
-                        return installedDisk;
+                        return await this.InstallDiskAsync(address, port, credentials, disk, maxCleanUpAge);
                     }
 
                 default:
@@ -272,8 +270,7 @@ namespace Services.Components.Storage
 
             try
             {
-                var modifiedShare = await this.storageService.ModifyNetworkShareAsync(address, port, credentials, shareId, networkShareInfo);
-                return modifiedShare;
+                return await this.storageService.ModifyNetworkShareAsync(address, port, credentials, shareId, networkShareInfo);
             }
             catch (VapixException e)
             {
@@ -291,9 +288,7 @@ namespace Services.Components.Storage
             {
                 // The false argument is passed straight to the storage service. Its meaning is
                 // defined there.
-                var diskId = await this.storageService.BindNetworkShareAsync(address, port, credentials, shareId, false);
-
-                return diskId;
+                return await this.storageService.BindNetworkShareAsync(address, port, credentials, shareId, false);
             }
             catch (VapixException e)
             {
@@ -412,8 +407,7 @@ namespace Services.Components.Storage
 
             try
             {
-                var shareId = await this.storageService.ConnectNetworkShareAsync(address, port, credentials, networkShareInfo);
-                return shareId;
+                return await this.storageService.ConnectNetworkShareAsync(address, port, credentials, networkShareInfo);
             }
             catch (VapixException e)
             {
@@ -428,8 +422,7 @@ namespace Services.Components.Storage
             var shares = await this.RetrieveNetworkSharesAsync(address, port, credentials);
             // Returns a deferred Where over the list already retrieved. Enumerating it makes no
             // new camera call.
-            var boundShares = shares.Where(share => share.IsBound);
-            return boundShares;
+            return shares.Where(share => share.IsBound);
         }
 
         private async Task<IEnumerable<Disk>> GetMountedNetworkSharesAsync(string address, int port, NetworkCredential credentials)
@@ -437,8 +430,7 @@ namespace Services.Components.Storage
             var disks = await this.storageService.GetConfigurableDisksAsync(address, port, credentials, default(System.Threading.CancellationToken));
             // Only network shares that are currently mounted are selected. The SD card and
             // unmounted shares are skipped.
-            var mountedShares = disks.Where(disk => disk.IsNetworkShare && disk.Status == DiskConnectionStatus.Mounted);
-            return mountedShares;
+            return disks.Where(disk => disk.IsNetworkShare && disk.Status == DiskConnectionStatus.Mounted);
         }
 
         private async Task<IEnumerable<NetworkShare>> RetrieveNetworkSharesAsync(string address, int port, NetworkCredential credentials)
@@ -447,8 +439,7 @@ namespace Services.Components.Storage
 
             try
             {
-                var shares = await this.storageService.ListNetworkSharesAsync(address, port, credentials, default(System.Threading.CancellationToken));
-                return shares;
+                return await this.storageService.ListNetworkSharesAsync(address, port, credentials, default(System.Threading.CancellationToken));
             }
             catch (VapixException e)
             {
@@ -478,9 +469,7 @@ namespace Services.Components.Storage
             var shares = await this.RetrieveNetworkSharesAsync(address, port, credentials);
             // The comparison is ordinal and case-sensitive, and the first match wins. If nothing
             // matches, null is returned and the caller adds a new share.
-            var networkShare = shares.FirstOrDefault(d => d.NiceName == niceName);
-
-            return networkShare;
+            return shares.FirstOrDefault(d => d.NiceName == niceName);
         }
     }
 }

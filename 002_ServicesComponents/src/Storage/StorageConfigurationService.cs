@@ -121,8 +121,7 @@ namespace Services.Components.Storage
         private async Task<IList<Disk>> RetrieveDisksAsync(Camera camera, CancellationToken ct)
         {
             Log.Info("Retrieving disks for camera: {0}", camera);
-            var diskList = await this.storageService.GetConfigurableDisksAsync(camera.Address, camera.Port, camera.Credentials, ct);
-            return diskList;
+            return await this.storageService.GetConfigurableDisksAsync(camera.Address, camera.Port, camera.Credentials, ct);
         }
 
         /// <summary>
@@ -134,9 +133,8 @@ namespace Services.Components.Storage
             try
             {
                 Log.Debug("Retrieving the automatic disk cleanup max age for camera: {0}", camera);
-                var cleanUpMaxAgeValue = await this.storageService.GetAutomaticDiskCleanupMaxAgeAsync(
+                return await this.storageService.GetAutomaticDiskCleanupMaxAgeAsync(
                     camera.Address, camera.Port, camera.Credentials, diskGroup, ct);
-                return cleanUpMaxAgeValue;
             }
             catch (VapixException e)
             {
@@ -168,8 +166,7 @@ namespace Services.Components.Storage
 
                 // No cancellation token is passed in for setting, so the follow-up calls are not
                 // cancellable.
-                var storageConfiguration = await this.GetNasStorageConfigurationAsync(disk, existingNetworkShare, CancellationToken.None);
-                return storageConfiguration;
+                return await this.GetNasStorageConfigurationAsync(disk, existingNetworkShare, CancellationToken.None);
             }
             catch (PrepareStorageException e)
             {
@@ -193,8 +190,7 @@ namespace Services.Components.Storage
             {
                 var disk = await this.prepareStorageService.PrepareNewNetworkShareAsync(camera.Address, camera.Port, camera.Credentials, configuration.NetworkShareInfo, configuration.CleanUpMaxAgeForDisk);
                 var networkShare = await this.GetNetworkShareByNiceNameAsync(camera, configuration.NetworkShareInfo.NiceName);
-                var storageConfiguration = await this.GetNasStorageConfigurationAsync(disk, networkShare, CancellationToken.None);
-                return storageConfiguration;
+                return await this.GetNasStorageConfigurationAsync(disk, networkShare, CancellationToken.None);
             }
             catch (PrepareStorageException e)
             {
@@ -211,8 +207,7 @@ namespace Services.Components.Storage
             // preparation surfaces as a NullReferenceException rather than a
             // StorageConfigurationException.
             var isAutoConfigurable = await this.nasService.IsAutoConfigurableNasAsync(networkShare.Address, ct);
-            var storageConfiguration = new StorageConfiguration(disk, networkShare, isAutoConfigurable);
-            return storageConfiguration;
+            return new StorageConfiguration(disk, networkShare, isAutoConfigurable);
         }
 
         private async Task<StorageConfiguration> SetSDCardConfigurationAsync(StorageConfiguration configuration, Camera camera)
@@ -220,8 +215,7 @@ namespace Services.Components.Storage
             try
             {
                 var disk = await this.prepareStorageService.PrepareSDCardAsync(camera.Address, camera.Port, camera.Credentials, configuration.Disk, configuration.CleanUpMaxAgeForDisk);
-                var storageConfiguration = new StorageConfiguration(disk);
-                return storageConfiguration;
+                return new StorageConfiguration(disk);
             }
             catch (VapixProtocolException e)
             {
@@ -242,8 +236,7 @@ namespace Services.Components.Storage
             var networkShares = await this.RetrieveNetworkSharesAsync(camera, CancellationToken.None);
             // First match by exact, case-sensitive name; if several shares share a NiceName, only
             // the first is used.
-            var netShare = networkShares.FirstOrDefault(d => d.NiceName == niceName);
-            return netShare;
+            return networkShares.FirstOrDefault(d => d.NiceName == niceName);
         }
 
         private async Task<IEnumerable<NetworkShare>> RetrieveNetworkSharesAsync(Camera camera, CancellationToken ct)
@@ -251,8 +244,7 @@ namespace Services.Components.Storage
             try
             {
                 Log.Debug("Retrieving network shares for camera: {0}", camera);
-                var networkShareList = await this.storageService.ListNetworkSharesAsync(camera.Address, camera.Port, camera.Credentials, ct);
-                return networkShareList;
+                return await this.storageService.ListNetworkSharesAsync(camera.Address, camera.Port, camera.Credentials, ct);
             }
             catch (VapixException e)
             {

@@ -58,9 +58,7 @@ namespace Services.Components.Storage
             // All camera connections in this service use HTTPS on the given port.
             var device = new VapixDevice(address, port, credentials, VapixSecurityMode.Https);
             var disks = await ListDiskAsync(device, ct);
-            var result = await RetrieveValidDisksAsync(device, disks, ct);
-
-            return result;
+            return await RetrieveValidDisksAsync(device, disks, ct);
         }
 
         /// <summary>
@@ -292,9 +290,7 @@ namespace Services.Components.Storage
             try
             {
                 var response = await diskClient.ListDisksAsync(device, ct);
-                var result = ParseSuccessfulResponse(response);
-
-                return result;
+                return ParseSuccessfulResponse(response);
             }
             catch (VapixException ex)
             {

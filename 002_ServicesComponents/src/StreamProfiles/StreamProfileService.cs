@@ -219,8 +219,7 @@ namespace Services.Components.StreamProfiles
             // caller cannot rely on the position of an entry.
             var streamProfilesToFetch = new[] { streamProfileSettingsService.GetDefaultHighProfileName(camera), streamProfileSettingsService.GetDefaultLowProfileName(camera) };
 
-            var profiles = await GetStreamProfilesAsync(camera, streamProfilesToFetch, ct);
-            return profiles;
+            return await GetStreamProfilesAsync(camera, streamProfilesToFetch, ct);
         }
 
         /// <summary>
@@ -235,8 +234,7 @@ namespace Services.Components.StreamProfiles
             Parameter.RequiresNotNull(camera, "camera");
 
             NameValueCollection parameters = await GetStreamProfileParametersAsync(camera, ct);
-            StreamProfile streamProfile = await GetDefaultHighStreamProfileAsync(camera, parameters, ct);
-            return streamProfile;
+            return await GetDefaultHighStreamProfileAsync(camera, parameters, ct);
         }
 
         /// <summary>
@@ -251,8 +249,7 @@ namespace Services.Components.StreamProfiles
             Parameter.RequiresNotNull(camera, "camera");
 
             NameValueCollection parameters = await GetStreamProfileParametersAsync(camera, ct);
-            StreamProfile streamProfile = await GetDefaultLowStreamProfileAsync(camera, parameters, ct);
-            return streamProfile;
+            return await GetDefaultLowStreamProfileAsync(camera, parameters, ct);
         }
 
         /// <summary>

@@ -15,11 +15,9 @@ namespace Services.Components.StreamProfiles.Private
 
             // "S" is used in place of a numbered group, so the camera is asked to create a new
             // StreamProfile group instead of changing an existing one.
-            NameValueCollection request = new NameValueCollection { { "StreamProfile.S.Name", profile.Name },
+            return new NameValueCollection { { "StreamProfile.S.Name", profile.Name },
                 { "StreamProfile.S.Description", profile.Description },
                 { "StreamProfile.S.Parameters", parameters } };
-
-            return request;
         }
 
         public IList<String> MakeListStreamProfileParametersRequest()
@@ -39,10 +37,9 @@ namespace Services.Components.StreamProfiles.Private
             String descriptionParameter = ParameterComposer("StreamProfile", profile.Id, "Description");
             String parametersParameter = ParameterComposer("StreamProfile", profile.Id, "Parameters");
 
-            NameValueCollection request = new NameValueCollection { { nameParameter, profile.Name },
+            return new NameValueCollection { { nameParameter, profile.Name },
                 { descriptionParameter, profile.Description },
                 { parametersParameter, parameters } };
-            return request;
         }
 
         private static string StreamProfileParametersValueComposer(StreamProfile profile)
