@@ -140,9 +140,7 @@ namespace Services.Components.RecordConfiguration
             Parameter.RequiresNotNull(ruleNamesToDisable, nameof(ruleNamesToDisable));
 
             IList<ActionRule> rules = await this.GetActionRulesByExactNameAsync(device, ruleNamesToDisable, ct);
-            bool result = await this.DisableActionRulesAsync(device, rules, ct);
-
-            return result;
+            return await this.DisableActionRulesAsync(device, rules, ct);
         }
 
         /// <summary>
@@ -399,8 +397,7 @@ namespace Services.Components.RecordConfiguration
 
         private async Task<IEnumerable<ActionRule>> RetrieveLowActionRulesAsync(VapixDevice device, CancellationToken ct)
         {
-            IList<ActionRule> actionRules = await this.GetActionRulesByExactNameAsync(device, new[] { this.lowActionRuleNameSetting.Value }, ct);
-            return actionRules;
+            return await this.GetActionRulesByExactNameAsync(device, new[] { this.lowActionRuleNameSetting.Value }, ct);
         }
 
         /// <summary>
@@ -543,8 +540,7 @@ namespace Services.Components.RecordConfiguration
         {
             var highStreamProfile = await this.streamProfileService.TryGetStreamProfileAsync(device, this.streamProfileSettingsService.GetDefaultHighProfileNamePrefix(), ct);
 
-            var resolution = highStreamProfile == null ? Resolution.UnknownResolution : highStreamProfile.VideoResolution;
-            return resolution;
+            return highStreamProfile == null ? Resolution.UnknownResolution : highStreamProfile.VideoResolution;
         }
 
         /// <summary>

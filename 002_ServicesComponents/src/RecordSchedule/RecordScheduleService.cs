@@ -31,9 +31,7 @@ namespace Services.Components.RecordSchedule
         {
             var device = new VapixDevice(address, port, credentials);
             // Each call builds a fresh device from the arguments; nothing is cached between calls.
-            var dayRecords = (await this.actionRuleClient.ListSchedulesAsync(device, ct));
-            var result = HandleListSchedules(dayRecords);
-            return result;
+            return HandleListSchedules(await this.actionRuleClient.ListSchedulesAsync(device, ct));
         }
 
         public async Task<string> AddRecordScheduleAsync(string address, int port, NetworkCredential credentials, WeeklySchedule schedule)
@@ -47,8 +45,7 @@ namespace Services.Components.RecordSchedule
             var vevent = new Vevent(dummyDate.Add(schedule.StartTime), dummyDate.Add(schedule.EndTime), new VeventWeeklyRecurrence(schedule.Days));
             var veventString = this.veventConverter.BuildString(vevent);
             var newSchedule = new Telvonex.Vapix.ActionRules.Schedules.Schedule(schedule.Name, veventString);
-            var scheduleId = await this.actionRuleClient.AddScheduleAsync(device, newSchedule);
-            return scheduleId;
+            return await this.actionRuleClient.AddScheduleAsync(device, newSchedule);
         }
 
         public async Task RemoveRecordScheduleAsync(string address, int port, NetworkCredential credentials, string scheduleId)

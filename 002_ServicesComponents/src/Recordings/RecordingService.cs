@@ -96,10 +96,7 @@ namespace Services.Components.Recordings
             {
                 Capabilities capabilities = await this.capabilitiesService.GetCapabilitiesAsync(camera.Id);
 
-                RecordingSearchResult ret =
-                    await this.SearchIfCapableAsync(camera, capabilities, searchTime, searchInterval, ct);
-
-                return ret;
+                return await this.SearchIfCapableAsync(camera, capabilities, searchTime, searchInterval, ct);
             }
             catch (OperationCanceledException)
             {

@@ -48,7 +48,7 @@ namespace Services.Components.RecordingExport.Private
             // An empty result gives an empty list, so the join step is only called with at least
             // one clip.
             return unsplitClips.Any()
-                ? RecordingSplitter.JoinRecordingClipsForTimeline(unsplitClips.ToList())
+                ? RecordingSplitter.JoinRecordingClipsForTimeline(unsplitClips)
                 : new List<RecordingClip>();
         }
 
