@@ -110,8 +110,7 @@ namespace Core.Components.NetworkAttachedStorage
             Parameter.RequiresNotNull(response, "response");
 
             var result = GetResult(response);
-            var shareInfo = new ShareInfo(shareName, GetKeyValueAsString(result, VolumeId, true));
-            return shareInfo;
+            return new ShareInfo(shareName, GetKeyValueAsString(result, VolumeId, true));
         }
 
         public IEnumerable<VolumeInfo> ParseListVolumesResponse(string response)

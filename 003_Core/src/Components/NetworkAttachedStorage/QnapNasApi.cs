@@ -513,15 +513,13 @@ namespace Core.Components.NetworkAttachedStorage
         /// </param>
         private static IEnumerable<VolumeInfo> GetMergedVolumeInfo(IEnumerable<VolumeInfo> volumeInfoList, IEnumerable<VolumeInfo> additionalVolumeInfoList)
         {
-            var mergedVolumeInfoList = volumeInfoList
+            return volumeInfoList
                 .SelectMany(
                     volumeInfo => additionalVolumeInfoList,
                     (volumeInfo, additionalVolumeInfo) => new { volumeInfo, additionalVolumeInfo })
                 .Where(a => a.volumeInfo.VolumeId == a.additionalVolumeInfo.VolumeId)
                 .Select(a => new VolumeInfo(a.volumeInfo.VolumeId, a.volumeInfo.FreeSizeMB, a.additionalVolumeInfo.TotalSizeMB))
                 .ToList();
-
-            return mergedVolumeInfoList;
         }
 
         /// <summary>

@@ -171,9 +171,7 @@ namespace Core.Components.NetworkAttachedStorage
             CheckAuthentication(response);
 
             var shareNode = GetDocumentRoot(response);
-            var shareInfo = new ShareInfo(GetKeyValueAsString(shareNode, ShareName), GetKeyValueAsString(shareNode, SelectedVol));
-
-            return shareInfo;
+            return new ShareInfo(GetKeyValueAsString(shareNode, ShareName), GetKeyValueAsString(shareNode, SelectedVol));
         }
 
         /// <summary>

@@ -19,8 +19,7 @@ namespace Core.Components.Srv.Private {
             var answerResult = CreateAnswer(recordResult.NbrOfAnswers, dataReader);
             var authorityEntries = CreateAuthoritySection(recordResult.NbrOfAuthorities, dataReader);
             var additionalEntries = CreateAdditionalSection(recordResult.NbrOfAdditionals, dataReader);
-            var result = new SrvRecord(recordResult, question, answerResult, authorityEntries, additionalEntries);
-            return result;
+            return new SrvRecord(recordResult, question, answerResult, authorityEntries, additionalEntries);
         }
 
         /// <summary>

@@ -21,9 +21,7 @@ namespace Core.Components.Srv.Private {
             Parameter.RequiresNotNullOrWhiteSpace(hostName, nameof(hostName));
 
             var request = requestBuilder.GetSrvRequest(hostName);
-            var srvRecord = await recordResolver.ResolveSrvRecordAsync(request, ct);
-
-            return srvRecord;
+            return await recordResolver.ResolveSrvRecordAsync(request, ct);
         }
     }
 }

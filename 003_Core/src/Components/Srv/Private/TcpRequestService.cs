@@ -26,8 +26,7 @@ namespace Core.Components.Srv.Private {
 
             try {
                 var responseData = await tcpTaskClient.WriteAndReadAsync(hostName, request.RequestData, ct);
-                var response = recordDataReader.ParseData(responseData);
-                return response;
+                return recordDataReader.ParseData(responseData);
             } catch (OperationCanceledException) {
                 Log.Info("SRV record request over TCP was canceled.");
             } catch (DataStreamingException exception) {

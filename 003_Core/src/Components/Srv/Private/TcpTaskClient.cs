@@ -86,7 +86,7 @@ namespace Core.Components.Srv.Private
                 // beyond it.
                 var length = await GetPacketSizeAsync(stream, ct);
                 var responseData = await StreamEx.ReadDataAsync(stream, length, ct);
-                return responseData.AsEnumerable();
+                return responseData;
             }
         }
 
@@ -123,8 +123,7 @@ namespace Core.Components.Srv.Private
             var lengthList = lengthArray.ToList();
             // The high byte comes first, so 0x01 0x2C reads as 256 + 44 = 300. The result is
             // always between 0 and 65535.
-            int length = lengthList[0] << 8 | lengthList[1];
-            return length;
+            return lengthList[0] << 8 | lengthList[1];
         }
     }
 }
