@@ -249,11 +249,10 @@ namespace Telvonex.Themes.ThemeImage
             for (int i = 0; i < reflectionImagesToUpdate.Count; i++)
             {
                 FrameworkElement reflectionImage = reflectionImagesToUpdate[i];
-                DependencyProperty dependencyProperty = this.imageSourceProperty;
 
                 // Each element gets a fresh lookup, so all of them show the same cached instance
                 // for the new theme.
-                reflectionImage.SetValue(dependencyProperty, this.CreateImageSource());
+                reflectionImage.SetValue(this.imageSourceProperty, this.CreateImageSource());
             }
         }
 
