@@ -218,8 +218,8 @@ namespace Services.Components.CameraDiscovery.InternetCameras
                 
                 var internetSite = await internetSiteService.GetSiteAsync(localSite, credentials, ct);
                 Log.Info("Storing site. LocalSite: {0}, DownLoadedSite {1}", localSite, internetSite);
-                // The entry is keyed by the local site's Id, and the returned flag records that at
-                // least one site was stored.
+                // The entry is keyed by the cloud site's Id and keeps the local site's Id, and the
+                // returned flag records that at least one site was stored.
                 this.internetSiteStore.StoreSite(new StoredInternetSite(localSite.Id, internetSite));
                 storedSites = true;
             }
