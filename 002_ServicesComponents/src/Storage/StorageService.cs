@@ -58,9 +58,7 @@ namespace Services.Components.Storage
             // All camera connections in this service use HTTPS on the given port.
             var device = new VapixDevice(address, port, credentials, VapixSecurityMode.Https);
             var disks = await ListDiskAsync(device, ct);
-            var result = await RetrieveValidDisksAsync(device, disks, ct);
-
-            return result;
+            return await RetrieveValidDisksAsync(device, disks, ct);
         }
 
         /// <summary>
@@ -292,9 +290,7 @@ namespace Services.Components.Storage
             try
             {
                 var response = await diskClient.ListDisksAsync(device, ct);
-                var result = ParseSuccessfulResponse(response);
-
-                return result;
+                return ParseSuccessfulResponse(response);
             }
             catch (VapixException ex)
             {
@@ -366,9 +362,9 @@ namespace Services.Components.Storage
             // Null is returned unless both parameters are present, the maximum age parses as an
             // integer and the policy is "fifo" compared without regard to case. For example,
             // policy "FIFO" with age "30" gives 30, while policy "none" with age "30" gives null.
-            var parsed = !string.IsNullOrWhiteSpace(policyValue)
+            var hasPolicyAndMaxAge = !string.IsNullOrWhiteSpace(policyValue)
                 && !string.IsNullOrWhiteSpace(maxAgeValue);
-            if (parsed)
+            if (hasPolicyAndMaxAge)
             {
                 var isValid = int.TryParse(maxAgeValue, out var maxAge);
                 var isOnState = policyValue.Equals("fifo", StringComparison.OrdinalIgnoreCase);

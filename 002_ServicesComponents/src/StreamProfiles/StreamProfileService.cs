@@ -133,12 +133,12 @@ namespace Services.Components.StreamProfiles
             List<StreamProfile> result = new List<StreamProfile>();
             try
             {
-                NameValueCollection resultString = await GetStreamProfileParametersAsync(camera, ct);
+                NameValueCollection parameters = await GetStreamProfileParametersAsync(camera, ct);
                 foreach (var streamProfileName in streamProfileNames)
                 {
                     // One profile can match several names and then appears more than once in the
                     // result.
-                    result.AddRange(ParseStreamProfilesContainingName(streamProfileName, resultString));
+                    result.AddRange(ParseStreamProfilesContainingName(streamProfileName, parameters));
                 }
             }
             catch (VapixException ex)
@@ -219,8 +219,7 @@ namespace Services.Components.StreamProfiles
             // caller cannot rely on the position of an entry.
             var streamProfilesToFetch = new[] { streamProfileSettingsService.GetDefaultHighProfileName(camera), streamProfileSettingsService.GetDefaultLowProfileName(camera) };
 
-            var profiles = await GetStreamProfilesAsync(camera, streamProfilesToFetch, ct);
-            return profiles;
+            return await GetStreamProfilesAsync(camera, streamProfilesToFetch, ct);
         }
 
         /// <summary>
@@ -235,8 +234,7 @@ namespace Services.Components.StreamProfiles
             Parameter.RequiresNotNull(camera, "camera");
 
             NameValueCollection parameters = await GetStreamProfileParametersAsync(camera, ct);
-            StreamProfile streamProfile = await GetDefaultHighStreamProfileAsync(camera, parameters, ct);
-            return streamProfile;
+            return await GetDefaultHighStreamProfileAsync(camera, parameters, ct);
         }
 
         /// <summary>
@@ -251,8 +249,7 @@ namespace Services.Components.StreamProfiles
             Parameter.RequiresNotNull(camera, "camera");
 
             NameValueCollection parameters = await GetStreamProfileParametersAsync(camera, ct);
-            StreamProfile streamProfile = await GetDefaultLowStreamProfileAsync(camera, parameters, ct);
-            return streamProfile;
+            return await GetDefaultLowStreamProfileAsync(camera, parameters, ct);
         }
 
         /// <summary>
@@ -362,17 +359,17 @@ namespace Services.Components.StreamProfiles
             List<StreamProfile> streamProfilesToAdd = new List<StreamProfile>();
 
             string streamProfileNameHigh = streamProfileSettingsService.GetDefaultHighProfileName(camera);
-            StreamProfile newHighStreamProfile = ParseStreamProfile(streamProfileNameHigh, parameters);
+            StreamProfile existingHighStreamProfile = ParseStreamProfile(streamProfileNameHigh, parameters);
             // A profile is created only when no profile with the exact default name exists. An
             // existing profile is left as it is, even if its settings differ from the defaults.
-            if (newHighStreamProfile == null)
+            if (existingHighStreamProfile == null)
             {
                 streamProfilesToAdd.Add(await GetDefaultHighStreamProfileAsync(camera, parameters, ct));
             }
 
             string streamProfileNameLow = streamProfileSettingsService.GetDefaultLowProfileName(camera);
-            StreamProfile newLowStreamProfile = ParseStreamProfile(streamProfileNameLow, parameters);
-            if (newLowStreamProfile == null)
+            StreamProfile existingLowStreamProfile = ParseStreamProfile(streamProfileNameLow, parameters);
+            if (existingLowStreamProfile == null)
             {
                 streamProfilesToAdd.Add(await GetDefaultLowStreamProfileAsync(camera, parameters, ct));
             }
@@ -462,9 +459,9 @@ namespace Services.Components.StreamProfiles
             }
 
             AspectRatio aspectRatio = ParseAspectRatio(parameters, camera.VideoSourceIndex);
-            // The best resolution is chosen from the full unfiltered list, matched against the
+            // The best resolution is chosen from the filtered high resolution list, matched against the
             // profile's requested resolution and the view's aspect ratio.
-            Resolution bestResolution = desiredResolutionService.CalculateBestResolution(supportedResolutions, streamProfile.VideoResolution, aspectRatio);
+            Resolution bestResolution = desiredResolutionService.CalculateBestResolution(supportedNonTiledResolutions, streamProfile.VideoResolution, aspectRatio);
             return streamProfile.WithResolution(bestResolution);
         }
 

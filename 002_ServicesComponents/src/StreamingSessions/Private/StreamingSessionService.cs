@@ -221,6 +221,7 @@ namespace Services.Components.StreamingSessions.Private
                 else
                 {
                     await DenyStreamingRequestAsync(dataChannel, streamingRequest, ct);
+                    dataChannel.Close();
                 }
             }
         }
@@ -258,8 +259,7 @@ namespace Services.Components.StreamingSessions.Private
                 return;
             }
             
-            StreamingClientConnectedEventArgs e2 = new StreamingClientConnectedEventArgs(connectionPoint);
-            this.OnClientConnected(e2);
+            this.OnClientConnected(new StreamingClientConnectedEventArgs(connectionPoint));
 
             await this.ExecuteFilterChainAsync(filterChainRunner, connectionPoint, ct);
         }
@@ -327,8 +327,7 @@ namespace Services.Components.StreamingSessions.Private
         }
 
         /// <summary>
-        /// A failed write is only logged. Unlike the bad request path, the channel is not closed
-        /// here.
+        /// A failed write is only logged; the caller closes the channel.
         /// </summary>
         private static async Task DenyStreamingRequestAsync(IDataChannel dataChannel, StreamingRequest streamingRequest, CancellationToken ct)
         {
