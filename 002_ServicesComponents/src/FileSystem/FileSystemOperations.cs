@@ -261,10 +261,9 @@ namespace Services.Components.FileSystem
                 var byteBuffer = new byte[info.Length < maxLength ? info.Length : maxLength];
                 using (var fileStream = OpenFile(fileName, FileMode.Open))
                 {
-                    int total = await ReadAsync(fileStream, byteBuffer);
+                    int total = 0;
                     int read;
-                    while (total < byteBuffer.Length && (read = await Task<int>.Factory.FromAsync(
-                        fileStream.BeginRead, fileStream.EndRead, byteBuffer, total, byteBuffer.Length - total, null)) > 0)
+                    while (total < byteBuffer.Length && (read = await ReadAsync(fileStream, byteBuffer, total)) > 0)
                     {
                         total += read;
                     }
@@ -297,16 +296,16 @@ namespace Services.Components.FileSystem
 
         /// <summary>
         /// Wraps the stream's Begin/End read pair in a Task. The task yields the byte count from a
-        /// single read of up to data.Length bytes.
+        /// single read into data from offset to its end.
         /// </summary>
-        private static Task<int> ReadAsync(Stream fileStream, byte[] data)
+        private static Task<int> ReadAsync(Stream fileStream, byte[] data, int offset)
         {
             return Task<int>.Factory.FromAsync(
                 fileStream.BeginRead, // How to start
                 fileStream.EndRead,   // How to end
                 data,                 // pass to the async function
-                0,                    // Starting offset
-                data.Length,          // maximum to read            
+                offset,               // Starting offset
+                data.Length - offset, // maximum to read            
                 null);                // additional state data
         }
 
