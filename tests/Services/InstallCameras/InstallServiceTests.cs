@@ -58,7 +58,7 @@ namespace Tests.Services.InstallCameras
 
         private static InstallCamera NewInstallCamera(int port, string serialNumber, Disk sdCard)
         {
-            return new InstallCamera("Camera " + serialNumber, "127.0.0.1", port, new NetworkCredential("root", "pass"), 0, false, false, false, serialNumber, sdCard, null, false, TiltOrientation.Wall, "P3265", "9.80.1");
+            return new InstallCamera("Camera " + serialNumber, "127.0.0.1", port, new NetworkCredential("root", "pass"), 0, false, false, false, serialNumber, sdCard, null, false, TiltOrientation.NotApplicable, "P3265", "9.80.1");
         }
 
         /// <summary>

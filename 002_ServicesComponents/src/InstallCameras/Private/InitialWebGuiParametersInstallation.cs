@@ -14,7 +14,7 @@ namespace Services.Components.InstallCameras.Private
 
     /// <summary>
     /// Reads the camera's setup flags once after install and writes back only the ones still set to
-    /// "no", plus the mounting orientation when it differs from wall.
+    /// "no", plus the mounting orientation when it is known.
     /// </summary>
     internal class InitialWebGuiParametersInstallation : IInitialWebGuiParametersInstallation
     {
@@ -86,9 +86,9 @@ namespace Services.Components.InstallCameras.Private
                 setParameters.Add(System.RootPwdSet, Yes);
             }
 
-            // Wall maps to a tilt of "0" and is not written; any other orientation also marks the
-            // orientation step as done.
-            if (tiltOrientation != TiltOrientation.Wall)
+            // A known orientation (ceiling, desk or wall) is written with its tilt and marks the
+            // orientation step as done; NotApplicable leaves the camera's orientation alone.
+            if (tiltOrientation != TiltOrientation.NotApplicable)
             {
                 setParameters.Add(System.CameraOrientationSet, Yes);
                 setParameters.Add(ImageSource.I(0).CameraTiltOrientation, ToParameter(tiltOrientation));
