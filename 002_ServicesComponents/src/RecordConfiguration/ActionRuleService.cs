@@ -316,8 +316,8 @@ namespace Services.Components.RecordConfiguration
             // substring match. So a rule whose name only contains the low name counts here as a
             // non-low rule.
             var existingLowActionRules = actionRules.Where(this.IsActionRuleNameLow).ToList();
-            // Only enabled rules whose name equals a default continuous or motion profile name
-            // count as sources for the low rule. Disabled rules and rules with other names are
+            // Only enabled rules that record a default continuous or motion profile count as
+            // sources for the low rule. Disabled rules and rules recording other profiles are
             // ignored.
             var existingNonLowActionRules = actionRules.Except(existingLowActionRules).Where(rule => this.IsMotionOrContinuousEnabled(device, rule)).ToList();
             var isLowActionRuleNeeded = await this.IsLowRuleNeededAsync(device, existingNonLowActionRules, ct);
@@ -448,7 +448,8 @@ namespace Services.Components.RecordConfiguration
 
         private bool IsMotionOrContinuousEnabled(VapixCamera device, ActionRule rule)
         {
-            return rule.IsEnabled && (rule.Name == this.streamProfileSettingsService.GetDefaultContinuousProfileName(device) || rule.Name == this.streamProfileSettingsService.GetDefaultMotionProfileName(device));
+            var streamProfileName = this.recordActionRuleParser.ParseActionRuleStreamProfileName(rule);
+            return rule.IsEnabled && (streamProfileName == this.streamProfileSettingsService.GetDefaultContinuousProfileName(device) || streamProfileName == this.streamProfileSettingsService.GetDefaultMotionProfileName(device));
         }
 
         private async Task<bool> IsLowRuleNeededAsync(VapixCamera device, IEnumerable<ActionRule> enabledRules, CancellationToken ct)
