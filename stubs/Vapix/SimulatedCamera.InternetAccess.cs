@@ -75,10 +75,9 @@ namespace Telvonex.Vapix
             };
         }
 
-        /// <summary>Turns the name service on or off; it needs the network parameters of a router.</summary>
+        /// <summary>Turns the name service on or off; the client itself writes its Enabled parameter.</summary>
         internal void SetNameService(bool enabled)
         {
-            this.UpdateParameters(new Dictionary<string, string> { { NameService.Enabled, enabled ? Yes : "no" } });
             lock (NameServiceCameras)
             {
                 if (enabled)

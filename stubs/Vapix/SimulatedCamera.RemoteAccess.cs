@@ -133,7 +133,7 @@ namespace Telvonex.Vapix
 
                 var listener = new TcpListener(address, RemoteAccessSetupPort);
                 listener.Start();
-                var certificate = CertificateGenerator.Create("CN=" + camera.Address);
+                var certificate = CertificateGenerator.Create("CN=Remote Access");
                 Task.Run(
                     async () =>
                     {

@@ -149,8 +149,9 @@ namespace Telvonex.Themes.ThemeImage
             var provideValueTarget = (IProvideValueTarget)serviceProvider.GetService(typeof(IProvideValueTarget));
 
             // A Setter can be shared by many elements, so it gets a plain image with no tracking,
-            // and that image is not refreshed when the theme changes.
-            if (provideValueTarget.TargetObject is Setter)
+            // and that image is not refreshed when the theme changes. So does any other dependency
+            // object that is no FrameworkElement, such as a brush.
+            if (provideValueTarget.TargetObject is Setter || (provideValueTarget.TargetObject is DependencyObject && !(provideValueTarget.TargetObject is FrameworkElement)))
             {
                 return this.CreateImageSource();
             }
@@ -161,8 +162,7 @@ namespace Telvonex.Themes.ThemeImage
                 // elements alive. Only "CurrentTheme" changes are delivered.
                 PropertyChangedEventManager.AddListener(this.themeService, this, CurrentTheme);
 
-                // Assumes every DependencyObject target here is a FrameworkElement; any other
-                // target makes the cast throw.
+                // Every DependencyObject target that reaches here is a FrameworkElement.
                 var frameworkElement = (FrameworkElement)provideValueTarget.TargetObject;
                 this.imageSourceProperty = (DependencyProperty)provideValueTarget.TargetProperty;
 

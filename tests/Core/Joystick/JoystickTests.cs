@@ -6,6 +6,7 @@ namespace Tests.Core.Joystick
     using Autofac;
 
     using global::Core.Components.Joystick;
+    using global::Core.Components.Joystick.Private;
 
     using TelvonexJoystickModuleLib;
 
@@ -36,13 +37,36 @@ namespace Tests.Core.Joystick
                     device.Move(22, 20, 0);
                     device.Move(20, 40, 0);
                     device.PressButton(5);
+                    joystick.JoystickButtonDown += (sender, e) => buttons.Add(-e.ButtonIndex);
+                    device.PressButton(6);
                     Assert.Equal(new[] { "20,-20,0", "20,-40,0" }, moves);
-                    Assert.Equal(new[] { 5 }, buttons);
+                    Assert.Equal(new[] { 5, 6, -6 }, buttons);
 
                     joystick.StopMonitoring();
                     var x = 0;
                     Assert.True(SpinWait.SpinUntil(() => { var count = moves.Count; device.Move(x += 100, 0, 0); return moves.Count == count; }, 5000));
                 }
+            }
+            finally
+            {
+                TelvonexJoystick.DetachAll();
+            }
+        }
+
+        [Fact]
+        public void StoppingWhileTheActivationIsRecheckedDeactivatesTheJoystick()
+        {
+            TelvonexJoystick.Attach("TELVONEX T8311");
+            try
+            {
+                var wrapper = new JoystickModuleWrapper();
+                var joystick = new Joystick(wrapper);
+                joystick.StartMonitoring();
+                Assert.True(SpinWait.SpinUntil(() => wrapper.IsActivated, 5000));
+                Thread.Sleep(100);
+
+                joystick.StopMonitoring();
+                Assert.True(SpinWait.SpinUntil(() => !wrapper.IsActivated, 5000));
             }
             finally
             {

@@ -58,5 +58,31 @@ namespace Tests.Services.InternetAccess
                 await Assert.ThrowsAsync<InvalidCredentialsWebException>(() => dns.ResolveCameraAsync("ACCC51", new TokenCredentials("unknown", token.Secret, token.Client)));
             }
         }
+
+        /// <summary>
+        ///     The camera's own administrator switches its name service directly; a stored user the
+        ///     camera no longer has gives way to root, which then also marks it on.
+        /// </summary>
+        [Fact]
+        public async Task TheNameServiceIsMarkedOnWhicheverAccountRegistersIt()
+        {
+            var own = SimulatedCameras.Add("127.0.0.1", 8502, "ACCC52", "P1448", "pw");
+            own.SetUser(new User("admin", UserGroup.Admin, password: "pw"), false);
+            own.ConnectToRouter("203.0.113.52", 40052);
+            SimulatedCameras.Add("127.0.0.1", 8503, "ACCC53", "P1448", "pw").ConnectToRouter("203.0.113.53", 40053);
+            using (var container = Container.BuildWithoutSettings())
+            {
+                var nameService = container.Resolve<ITelvonexNSService>();
+                var ownCamera = new Camera(CameraId.NewId(), "Own", "127.0.0.1", 8502, "ACCC52", new NetworkCredential("admin", "pw"), 0);
+                var goneCamera = new Camera(CameraId.NewId(), "Gone", "127.0.0.1", 8503, "ACCC53", new NetworkCredential("admin", "pw"), 0);
+                var asRoot = new Camera(CameraId.NewId(), "Gone", "127.0.0.1", 8503, "ACCC53", new NetworkCredential("root", "pw"), 0);
+                await nameService.EnableTelvonexNSAsync(ownCamera);
+                await nameService.EnableTelvonexNSAsync(goneCamera);
+
+                Assert.True(await nameService.IsTelvonexNSEnabledAsync(ownCamera) && await nameService.IsTelvonexNSEnabledAsync(asRoot));
+                await nameService.DisableTelvonexNSAsync(goneCamera);
+                Assert.False(await nameService.IsTelvonexNSEnabledAsync(asRoot));
+            }
+        }
     }
 }

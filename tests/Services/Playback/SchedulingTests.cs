@@ -32,15 +32,21 @@ namespace Tests.Services.Playback
                 Recording("B", 20, 40, 640, RecordingCategory.Motion),
                 Recording("C", 40, 40.05, 1920, RecordingCategory.Continuous)
             };
+            var staleId = CameraId.NewId();
+            var stale = new TaskCompletionSource<RecordingSearchResult>();
             using (var container = Container.Build())
-            using (var completed = new ManualResetEventSlim())
             {
                 var aggregator = container.Resolve<IScheduleAggregator>();
-                aggregator.SearchStatusUpdated += (s, e) => { if (e.SearchStatus == SearchStatus.Completed) completed.Set(); };
+                var completed = 0;
+                aggregator.SearchStatusUpdated += (s, e) => { if (e.SearchStatus == SearchStatus.Completed) Interlocked.Increment(ref completed); };
 
+                // A search still running when the next one starts leaves the new schedules alone.
+                aggregator.AddSearchTasks(new Dictionary<CameraId, Task<RecordingSearchResult>> { { staleId, stale.Task } }, interval);
                 aggregator.AddSearchTasks(new Dictionary<CameraId, Task<RecordingSearchResult>> { { cameraId, Task.FromResult(new RecordingSearchResult(cameraId, interval, recordings)) } }, interval);
+                stale.SetResult(new RecordingSearchResult(staleId, interval, recordings));
 
-                Assert.True(completed.Wait(10000));
+                Assert.True(SpinWait.SpinUntil(() => completed == 2, 10000));
+                Assert.Null(aggregator.TryGetSchedule(staleId));
                 var schedule = aggregator.TryGetSchedule(cameraId);
                 Assert.Equal(new[] { "A 0-20", "B 20-40" }, schedule.TimelineClips.Select(Format));
                 Assert.Equal(new[] { "A 25-30", "B 30-35" }, schedule.GetHighRecordingsWithinInterval(new DateTimeInterval(Ten.AddMinutes(25), Ten.AddMinutes(35))).Select(Format));

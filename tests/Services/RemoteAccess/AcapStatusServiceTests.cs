@@ -1,5 +1,6 @@
 namespace Tests.Services.RemoteAccess
 {
+    using System.Collections.Generic;
     using System.Net;
     using System.Threading;
     using System.Threading.Tasks;
@@ -10,6 +11,7 @@ namespace Tests.Services.RemoteAccess
     using global::Services.Components.RemoteAccess.Acap;
 
     using Telvonex.Vapix;
+    using Telvonex.Vapix.Parameters;
 
     using Xunit;
 
@@ -43,6 +45,14 @@ namespace Tests.Services.RemoteAccess
 
                 var absent = new Camera(CameraId.NewId(), "Gone", "127.0.0.43", 8081, "ACCC8E000044", new NetworkCredential("root", "pw"), 0);
                 Assert.Equal(AcapStatus.NoContact, await status.GetStatusAsync(absent, CancellationToken.None));
+
+                // Older firmware cannot list its add-ons: the check starts a stopped one and stops it again.
+                var older = AddOnCameras.Add("127.0.0.44", "ACCC8E000045");
+                var olderCamera = SimulatedCameras.Find(new VapixDevice(older.Address, older.Port, older.Credentials));
+                olderCamera.SetParameters(new Dictionary<string, string> { { Properties.EmbeddedDevelopment.Version, "1.5" } });
+                olderCamera.InstallApplication(SimulatedCamera.RemoteAccessApplication, "2.1");
+                Assert.Equal(AcapStatus.Stopped, await status.GetStatusAsync(older, CancellationToken.None));
+                Assert.False(olderCamera.IsApplicationRunning(SimulatedCamera.RemoteAccessApplication));
             }
         }
     }

@@ -43,9 +43,10 @@ namespace Services.Components.InternetAccess.Private
             try
             {
                 // A VapixException here is logged and triggers the fallback below; any other
-                // exception propagates. On success the method returns without writing the Enabled
-                // parameter.
+                // exception propagates. On success the Enabled parameter is written with the same
+                // account, and the method returns.
                 await telvonexNSClient.RegisterAsync(telvonexDevice, ct);
+                await paramClient.SetParametersAsync(telvonexDevice, CreateTelvonexNsRequest(true), CancellationToken.None);
                 return;
             }
             catch (VapixException e)
@@ -56,14 +57,14 @@ namespace Services.Components.InternetAccess.Private
             Log.Info("Enable TelvonexNS with root user in: {0}", camera);
             // Only the user name changes; the password is still the camera's own. If this call
             // also fails, its exception propagates and the Enabled parameter is not written.
-            var device = new VapixDevice(camera.Address, camera.Port, new NetworkCredential(DefaultCredentials.TelvonexUserName, camera.Credentials.Password));
-            await telvonexNSClient.RegisterAsync(device, ct);
+            telvonexDevice = new VapixDevice(camera.Address, camera.Port, new NetworkCredential(DefaultCredentials.TelvonexUserName, camera.Credentials.Password));
+            await telvonexNSClient.RegisterAsync(telvonexDevice, ct);
 
             Log.Info("Enabled TelvonexNS in: {0}", camera);
 
             Log.Info("Set TelvonexNS Enabled Yes in: {0}", camera);
-            // This write uses the stored credentials in telvonexDevice, not the fallback account, and
-            // ignores ct, so cancelling does not stop it.
+            // This write uses the account that registered, and ignores ct, so cancelling does not
+            // stop it.
             await paramClient.SetParametersAsync(telvonexDevice, CreateTelvonexNsRequest(true), CancellationToken.None);
         }
 
@@ -92,15 +93,15 @@ namespace Services.Components.InternetAccess.Private
             if (exception)
             {
                 Log.Info("Disable TelvonexNS with root user in: {0}", camera);
-                var device = new VapixDevice(camera.Address, camera.Port, new NetworkCredential(DefaultCredentials.TelvonexUserName, camera.Credentials.Password));
-                await telvonexNSClient.UnregisterAsync(device, ct);
+                telvonexDevice = new VapixDevice(camera.Address, camera.Port, new NetworkCredential(DefaultCredentials.TelvonexUserName, camera.Credentials.Password));
+                await telvonexNSClient.UnregisterAsync(telvonexDevice, ct);
 
                 Log.Info("Disabled TelvonexNS in: {0}", camera);
             }
 
             Log.Info("Set TelvonexNS Enabled No in: {0}", camera);
-            // This write runs on both the direct and fallback paths, always with the stored
-            // credentials, and it ignores ct.
+            // This write runs on both the direct and fallback paths, with the account that
+            // unregistered, and it ignores ct.
             await paramClient.SetParametersAsync(telvonexDevice, CreateTelvonexNsRequest(false), CancellationToken.None);
         }
 

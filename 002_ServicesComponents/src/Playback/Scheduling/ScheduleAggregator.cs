@@ -24,6 +24,7 @@ namespace Services.Components.Playback.Scheduling
         private readonly List<CameraId> cameraIds;
         private readonly Dictionary<CameraId, ISchedule> cameraSchedules;
         private readonly Func<ScheduledRecordingClips, ISchedule> scheduledRecordingsProvider;
+        private ICollection<Task<RecordingSearchResult>> currentSearches = new List<Task<RecordingSearchResult>>();
 
         public event EventHandler<SearchStatusEventArgs> SearchStatusUpdated;
 
@@ -68,6 +69,7 @@ namespace Services.Components.Playback.Scheduling
                 Log.Debug("Add search tasks to schedule");
                 cameraIds.Clear();
                 cameraIds.AddRange(searchTasks.Keys);
+                currentSearches = searchTasks.Values;
             }
             Log.Info("Recording search tasks added for scheduling.");
 
@@ -111,7 +113,7 @@ namespace Services.Components.Playback.Scheduling
                     var trimmedClips = RecordingSplitter.TrimRecordingClips(scheduledClips);
 
                     ISchedule schedule = scheduledRecordingsProvider(trimmedClips);
-                    UpdateSchedule(schedule, schedulerResult);
+                    UpdateSchedule(schedule, schedulerResult, searchResult);
                     return;
                 }
 
@@ -132,12 +134,14 @@ namespace Services.Components.Playback.Scheduling
             return recordingScheduler.ScheduleRecordings(result.CameraId, result.FoundRecordings, result.SearchInterval);
         }
 
-        private void UpdateSchedule(ISchedule schedule, SchedulerResult schedulerResult)
+        private void UpdateSchedule(ISchedule schedule, SchedulerResult schedulerResult, Task<RecordingSearchResult> searchResult)
         {
             Log.Debug("Scheduling complete for camera: {0}", schedule.CameraId);
             
+            // A search that a later AddSearchTasks has replaced leaves the current schedules alone.
             lock (syncRoot)
-                cameraSchedules[schedule.CameraId] = schedule;
+                if (currentSearches.Contains(searchResult))
+                    cameraSchedules[schedule.CameraId] = schedule;
 
             OnSearchStatusUpdated(new SearchStatusEventArgs(schedule.CameraId, SearchStatus.Completed, schedule.SearchInterval, schedulerResult));
         }

@@ -91,19 +91,29 @@ namespace Services.Components.RemoteAccess.Acap.Private
 
         /// <summary>
         /// Older firmware cannot list applications, so the state is found by starting the add-on
-        /// and reading the result. Only a start that leaves it Stopped is followed by a stop, which
-        /// returns the add-on to the state it had before the check.
+        /// and reading the control result, which tells a fresh start from one already running.
+        /// Only a fresh start is followed by a stop, which returns the add-on to the state it had
+        /// before the check.
         /// </summary>
         private async Task<ApplicationStatus> GetApplicationStatusForOlderEmbeddedVersionsAsync(VapixDevice device, CancellationToken ct)
         {
-            AcapStatus acapStatus = await this.acapStartStopService.StartAsync(device, ct);
-            if (acapStatus == AcapStatus.Running)
+            ApplicationControlResult startResult;
+            try
+            {
+                startResult = await this.applicationClient.StartApplicationAsync(device, "RemoteAccess", ct);
+            }
+            catch (VapixException e)
+            {
+                Log.Warn("Failed to start the Remote Access ACAP on {0}: {1}", device, e);
+                return ApplicationStatus.NotInstalled;
+            }
+            if (startResult == ApplicationControlResult.AlreadyRunning)
             {
                 return ApplicationStatus.Running;
             }
-            // Any start result other than Running or Stopped is reported as not installed,
-            // including failure states from the start call.
-            if (acapStatus != AcapStatus.Stopped)
+            // Any start result other than a fresh start or one already running is reported as not
+            // installed, including failures of the start call.
+            if (startResult != ApplicationControlResult.Success)
             {
                 return ApplicationStatus.NotInstalled;
             }

@@ -73,7 +73,7 @@ namespace Core.Components.Joystick.Private
             try
             {
                 joystickModuleWrapper.JoystickMove += JoystickDeviceMove;
-                joystickModuleWrapper.JoystickButtonDown += JoystickButtonDown;
+                joystickModuleWrapper.JoystickButtonDown += JoystickDeviceButtonDown;
 
                 while (isStarted)
                 {
@@ -95,8 +95,8 @@ namespace Core.Components.Joystick.Private
                         timesPolled++;
                     }
 
-                    // Cancellation ends this delay with OperationCanceledException, which skips
-                    // the DeactivateJoystick call below.
+                    // Cancellation ends this delay with OperationCanceledException, whose catch
+                    // deactivates the joystick too.
                     await Task.Delay(JoystickActivationRecheckDelay, stopMonitoringTokenSource.Token);
                 }
 
@@ -109,13 +109,14 @@ namespace Core.Components.Joystick.Private
             catch (OperationCanceledException)
             {
                 Log.Info("Stopped monitoring");
+                joystickModuleWrapper.DeactivateJoystick();
             }
             finally
             {
                 // Unhooking in finally stops events on every exit path, so a later start does not
                 // subscribe twice.
                 joystickModuleWrapper.JoystickMove -= JoystickDeviceMove;
-                joystickModuleWrapper.JoystickButtonDown -= JoystickButtonDown;
+                joystickModuleWrapper.JoystickButtonDown -= JoystickDeviceButtonDown;
             }
         }
 
@@ -136,6 +137,14 @@ namespace Core.Components.Joystick.Private
             // before it is compared.
             currentJoystickMove = new JoystickMoveEventArgs(joystickMoveEventArgs.X, InvertAxis(joystickMoveEventArgs.Y), joystickMoveEventArgs.Z);
             JoystickMove?.Invoke(sender, currentJoystickMove);
+        }
+
+        /// <summary>
+        /// Hands each button press on to the handlers subscribed at the time it happens.
+        /// </summary>
+        private void JoystickDeviceButtonDown(object sender, JoystickButtonDownEventArgs joystickButtonDownEventArgs)
+        {
+            JoystickButtonDown?.Invoke(sender, joystickButtonDownEventArgs);
         }
 
         private static int InvertAxis(int axisValue)

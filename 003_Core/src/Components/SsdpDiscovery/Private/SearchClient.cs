@@ -57,9 +57,9 @@ namespace Core.Components.SsdpDiscovery.Private
             {
                 Log.Info("Search canceled");
             }
-            catch (SsdpException)
+            catch (SsdpException e)
             {
-                Log.Info("Search error");
+                Log.Info("Search error: {0}", e);
             }
 
             Log.Info("Search complete");

@@ -96,8 +96,8 @@ namespace Services.Components.RemoteAccess.Acap.Private.Net.Security
 
         private static bool ValidateServerCertificate(SslPolicyErrors sslPolicyErrors)
         {
-            return !sslPolicyErrors.Equals(SslPolicyErrors.RemoteCertificateNameMismatch) &&
-                   !sslPolicyErrors.Equals(SslPolicyErrors.RemoteCertificateNotAvailable);
+            return !sslPolicyErrors.HasFlag(SslPolicyErrors.RemoteCertificateNameMismatch) &&
+                   !sslPolicyErrors.HasFlag(SslPolicyErrors.RemoteCertificateNotAvailable);
         }
     }
 }
