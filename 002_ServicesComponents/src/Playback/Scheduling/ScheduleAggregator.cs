@@ -24,7 +24,7 @@ namespace Services.Components.Playback.Scheduling
         private readonly List<CameraId> cameraIds;
         private readonly Dictionary<CameraId, ISchedule> cameraSchedules;
         private readonly Func<ScheduledRecordingClips, ISchedule> scheduledRecordingsProvider;
-        private ICollection<Task<RecordingSearchResult>> currentSearches = new List<Task<RecordingSearchResult>>();
+        private ICollection<Task<RecordingSearchResult>> currentSearches;
 
         public event EventHandler<SearchStatusEventArgs> SearchStatusUpdated;
 
